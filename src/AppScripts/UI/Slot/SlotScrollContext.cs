@@ -1,0 +1,7 @@
+using System;
+
+public class SlotScrollContext
+{
+    public int SelectedIndex;
+    public Action<SlotCell> OnPressedCell;
+}

@@ -1,0 +1,4 @@
+public class SlotScrollData
+{
+    public string RewardStr;
+}

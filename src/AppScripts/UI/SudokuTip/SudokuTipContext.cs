@@ -1,0 +1,5 @@
+using Hawk;
+
+public class SudokuTipContext:BaseContext {
+    public SudokuTipContext():base(UIType.SudokuTipView) { }
+}

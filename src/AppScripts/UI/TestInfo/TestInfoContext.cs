@@ -1,0 +1,6 @@
+using Hawk;
+
+public class TestInfoContext : BaseContext
+{
+    public TestInfoContext() : base(UIType.TestInfoView) { }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Plumber
+{
+    [DisallowMultipleComponent]
+    public class CloneObject : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ColorUtils {
+
+    public static Color parseColorStr(string hexColor) {
+        Color color = new Color();
+        ColorUtility.TryParseHtmlString(hexColor, out color);
+        return color;
+    }
+}

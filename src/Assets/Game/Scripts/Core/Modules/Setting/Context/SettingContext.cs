@@ -1,0 +1,7 @@
+using Hawk;
+public class SettingContext : BaseContext
+{
+    public SettingContext():base(UIType.SettingView)
+    {
+    }
+}

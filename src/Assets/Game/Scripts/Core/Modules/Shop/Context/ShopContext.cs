@@ -1,0 +1,10 @@
+using Hawk;
+public class ShopContext : BaseContext
+{
+    public IAPFrom iAPFrom;
+
+    public ShopContext(IAPFrom iAPFrom) : base(UIType.ShopView)
+    {
+        this.iAPFrom = iAPFrom;
+    }
+}

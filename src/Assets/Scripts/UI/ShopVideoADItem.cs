@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ShopVideoADItem : BaseShopAnimItem
+{
+    public Text txtTitle;
+
+    public void SetTitle(string title)
+    {
+        txtTitle.text = title;
+    }
+}

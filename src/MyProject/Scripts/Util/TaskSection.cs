@@ -1,0 +1,14 @@
+namespace Hawk
+{
+public class TaskSection
+{
+    public ResponseSection ResponseSection;
+    public ResponseGameInfo ResponseGameInfo;
+
+    public TaskSection(ResponseSection responseSection,ResponseGameInfo responseGameInfo)
+    {
+        ResponseSection = responseSection;
+        ResponseGameInfo = responseGameInfo;
+    }
+}
+}

@@ -1,0 +1,17 @@
+namespace Plumber
+{
+    using UnityEngine;
+
+    public class PipeSign : MonoBehaviour
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Plumber
+{
+    using UnityEngine;
+    using UnityEngine.SceneManagement;
+
+    public enum ELevelStatu
+    {
+        Templete,Prefab,Json
+    }
+
+    public class LoadLevelObj
+    {
+        public ELevelStatu eElevelStatu;
+        public object param = string.Empty;
+
+    }
+}
