@@ -9,6 +9,14 @@ public static class ClientVersion
 
     public static bool IsTestClient { get; set; }
 
+    /// <summary>
+    /// 本次启动是否由旧版本升级而来 (新安装不算)
+    /// </summary>
+    public static bool IsUpgrade
+    {
+        get { return isUpgrade && !string.IsNullOrEmpty(upgradeFrom); }
+    }
+
     public static void SetUpgrade(bool upgrade, string fromVersion, string toVersion)
     {
         isUpgrade = upgrade;

@@ -177,7 +177,7 @@ namespace Hawk
                     return default(T);
                 }
                 t = strToObject.Invoke(_sectionStr);
-                DictionaryExtension.TryAdd(Instance.cacheObject, key, t);
+                CoreExtension.TryAdd(Instance.cacheObject, key, t);
             }
 
             return (T)t;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Blendoku;
 using UnityEngine;
 public class LocalGlobalSetting
 {

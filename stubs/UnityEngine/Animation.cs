@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Keyframe
+    public partial struct Keyframe
     {
         public float time, value, inTangent, outTangent;
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
@@ -14,7 +14,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class AnimationCurve
+    public partial class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
         public AnimationCurve() { }
@@ -37,7 +37,7 @@ namespace UnityEngine
         }
     }
 
-    public struct AnimatorStateInfo
+    public partial struct AnimatorStateInfo
     {
         internal int hash;
         public float length { get { return 0f; } }
@@ -45,8 +45,19 @@ namespace UnityEngine
         public bool IsName(string name) { return hash == Animator.StringToHash(name); }
     }
 
-    public class Animator : Behaviour
+    public partial class AnimationClip : Object
     {
+        public float length { get { return 0f; } }
+    }
+
+    public partial class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
+    }
+
+    public partial class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         int state;
         public float speed { get; set; } = 1f;
@@ -55,6 +66,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer) { Play(StringToHash(stateName)); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName)); }
         public void Play(int stateNameHash) { state = stateNameHash; }
+        public void Play(int stateNameHash, int layer, float normalizedTime) { state = stateNameHash; }
         public void Update(float deltaTime) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { hash = state }; }
         public void SetTrigger(string name) { parameters[StringToHash(name)] = true; }
@@ -64,7 +76,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
     }
 
-    public class AudioSource : Behaviour
+    public partial class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
@@ -77,5 +89,18 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
+    }
+}
+
+namespace UnityEngine
+{
+    public partial class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Play(bool withChildren) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Stop(bool withChildren) { isPlaying = false; }
+        public void Clear() { }
     }
 }

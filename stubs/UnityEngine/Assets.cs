@@ -2,18 +2,84 @@
 // 100 pixels per unit unless made otherwise, so that code measuring it gets a size.
 namespace UnityEngine
 {
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public virtual int width { get; set; } = 100;
         public virtual int height { get; set; } = 100;
     }
 
-    public class Texture2D : Texture
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    /// <summary>Keeps its pixels; ReadPixels copies from the active render target, which is blank since nothing is drawn.</summary>
+    public partial class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        Color32[] pixels;
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color32[width * height];
+        }
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            Color32 blank = new Color32(0, 0, 0, 255);
+            for (int y = 0; y < (int)source.height && destY + y < height; y++)
+                for (int x = 0; x < (int)source.width && destX + x < width; x++)
+                    pixels[(destY + y) * width + destX + x] = blank;
+        }
+        public void Apply() { }
+        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
+
+        /// <summary>A real PNG of the texture's pixels (RGBA, 8 bits).</summary>
+        public byte[] EncodeToPNG()
+        {
+            var raw = new System.IO.MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++) { Color32 c = pixels[y * width + x]; raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a); }
+            }
+            var z = new System.IO.MemoryStream();
+            using (var zs = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Fastest, true)) raw.WriteTo(zs);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            var ihdr = new System.IO.MemoryStream();
+            WriteInt(ihdr, width); WriteInt(ihdr, height); ihdr.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
+            Chunk(png, "IHDR", ihdr.ToArray());
+            Chunk(png, "IDAT", z.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+        /// <summary>The stand-in has no JPEG encoder: the image comes as PNG data.</summary>
+        public byte[] EncodeToJPG() { return EncodeToPNG(); }
+
+        static void WriteInt(System.IO.Stream s, int v) { s.WriteByte((byte)(v >> 24)); s.WriteByte((byte)(v >> 16)); s.WriteByte((byte)(v >> 8)); s.WriteByte((byte)v); }
+        static void Chunk(System.IO.Stream s, string type, byte[] data)
+        {
+            WriteInt(s, data.Length);
+            byte[] t = System.Text.Encoding.ASCII.GetBytes(type);
+            s.Write(t, 0, 4); s.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in t) crc = Crc(crc, b);
+            foreach (byte b in data) crc = Crc(crc, b);
+            WriteInt(s, (int)~crc);
+        }
+        static uint Crc(uint crc, byte b)
+        {
+            crc ^= b;
+            for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            return crc;
+        }
     }
 
-    public class Sprite : Object
+    public partial class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+    }
+
+    public partial class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
@@ -43,7 +109,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Bounds
+    public partial struct Bounds
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
@@ -62,18 +128,18 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object
+    public partial class AudioClip : Object
     {
         public float length { get { return 0f; } }
     }
 
-    public class Font : Object
+    public partial class Font : Object
     {
         public Font() { }
         public Font(string name) { this.name = name; }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         public Material() { }
         public Material(Material source) { name = source.name; color = source.color; renderQueue = source.renderQueue; }

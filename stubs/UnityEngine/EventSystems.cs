@@ -18,19 +18,21 @@ namespace UnityEngine.EventSystems
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
 
-    public class UIBehaviour : MonoBehaviour
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+
+    public partial class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    public class BaseEventData
+    public partial class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
         public bool used { get; private set; }
         public void Use() { used = true; }
     }
 
-    public struct RaycastResult
+    public partial struct RaycastResult
     {
         public GameObject gameObject;
         public Vector3 worldPosition;
@@ -38,7 +40,7 @@ namespace UnityEngine.EventSystems
         public bool isValid { get { return gameObject != null; } }
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -61,7 +63,7 @@ namespace UnityEngine.EventSystems
         public Camera enterEventCamera { get { return Camera.main; } }
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
         public static EventSystem current { get { return systems.LastOrDefault(s => s); } set { } }
@@ -83,7 +85,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public static class ExecuteEvents
+    public static partial class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 

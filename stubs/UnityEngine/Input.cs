@@ -11,7 +11,7 @@ namespace UnityEngine
     public enum KeyCode { None = 0, LeftControl = 306, LeftAlt = 308 }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    public struct Touch
+    public partial struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
@@ -20,7 +20,7 @@ namespace UnityEngine
         public int tapCount { get; set; }
     }
 
-    public static class Input
+    public static partial class Input
     {
         internal static Vector3 pointer;
         static Vector3 lastPointer;
@@ -65,7 +65,7 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-    public static class Pointer
+    public static partial class Pointer
     {
         static PointerEventData data;
 

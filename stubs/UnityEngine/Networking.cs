@@ -48,7 +48,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public partial class WWW : CustomYieldInstruction, IDisposable
     {
         readonly HttpCall call;
         public WWW(string url) : this(url, null, null) { }
@@ -70,5 +70,73 @@ namespace UnityEngine
 
         // Unity's escaping: spaces become '+'
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public partial class DownloadHandler
+    {
+        internal HttpCall call;
+        public byte[] data { get { return call == null || !call.done ? null : call.data; } }
+        public string text { get { byte[] d = data; return d == null ? null : Encoding.UTF8.GetString(d); } }
+    }
+
+    public partial class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    /// <summary>Real HTTP requests; the operation finishes on the first frame after the response (or the timeout).</summary>
+    public partial class UnityWebRequest : IDisposable
+    {
+        readonly HttpMethod method;
+        readonly byte[] body;
+        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+        HttpCall call;
+
+        public string url { get; set; }
+        public int timeout { get; set; }
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+        public bool isDone { get { return call != null && call.done; } }
+        public bool isNetworkError { get { return isDone && call.networkError; } }
+        public bool isHttpError { get { return isDone && !call.networkError && call.code >= 400; } }
+        public long responseCode { get { return isDone ? call.code : 0; } }
+        public string error { get { return isDone ? call.error : null; } }
+
+        UnityWebRequest(string url, HttpMethod method, byte[] body)
+        {
+            this.url = url;
+            this.method = method;
+            this.body = body;
+        }
+
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, HttpMethod.Get, null); }
+        public static UnityWebRequest Post(string uri, string postData)
+        {
+            var r = new UnityWebRequest(uri, HttpMethod.Post, Encoding.UTF8.GetBytes(postData ?? ""));
+            r.headers["Content-Type"] = "application/x-www-form-urlencoded";
+            return r;
+        }
+        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
+        {
+            string form = string.Join("&", formFields.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value ?? "")));
+            return Post(uri, form);
+        }
+
+        public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            call = new HttpCall(url, method, body, headers, timeout);
+            downloadHandler.call = call;
+            Action poll = null;
+            poll = () => { if (call.done) op.Finish(); else StandIn.Engine.Later(poll); };
+            StandIn.Engine.Later(poll);
+            return op;
+        }
+        public AsyncOperation Send() { return SendWebRequest(); }
+        public void Dispose() { }
     }
 }

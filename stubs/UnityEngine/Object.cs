@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
 
-    public class Object
+    public partial class Object
     {
         static int nextId;
         internal bool destroyed;
@@ -79,7 +79,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal Transform tr;
@@ -237,7 +237,7 @@ namespace UnityEngine
         }
     }
 
-    public class Component : Object
+    public partial class Component : Object
     {
         internal GameObject go;
         public GameObject gameObject { get { return go; } }
@@ -261,7 +261,7 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value = null) { go.BroadcastMessage(methodName, value); }
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         internal bool isEnabled = true;
         public bool enabled
@@ -278,7 +278,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled { get { return isEnabled && !destroyed && go != null && go.activeInHierarchy; } }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
 
@@ -307,7 +307,7 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
     }
 
-    public class ScriptableObject : Object
+    public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type)

@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine.StandIn
 {
-    public static class Placeholders
+    public static partial class Placeholders
     {
         static readonly Dictionary<string, Type> behaviourTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
         static int fillDepth;

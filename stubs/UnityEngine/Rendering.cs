@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
-    public class Camera : Behaviour
+    public partial class Camera : Behaviour
     {
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -22,6 +22,7 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public RenderTexture targetTexture { get; set; }
 
         public static Camera main
         {
@@ -75,7 +76,7 @@ namespace UnityEngine
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-    public sealed class Canvas : Behaviour
+    public sealed partial class Canvas : Behaviour
     {
         RenderMode mode;
         Camera cam;
@@ -140,7 +141,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class CanvasGroup : Behaviour
+    public sealed partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
@@ -151,7 +152,7 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         bool on = true;
         Material[] mats = { new Material() };
@@ -165,7 +166,7 @@ namespace UnityEngine
         public bool isVisible { get { return on && gameObject.activeInHierarchy; } }
     }
 
-    public class SpriteRenderer : Renderer
+    public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
@@ -173,7 +174,7 @@ namespace UnityEngine
         public bool flipY { get; set; }
     }
 
-    public class LineRenderer : Renderer
+    public partial class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];
         public int positionCount
@@ -192,9 +193,11 @@ namespace UnityEngine
         public bool useWorldSpace { get; set; } = true;
     }
 
-    public sealed class GUISkin : Object { }
+    public sealed partial class GUISkin : Object { }
 
-    public static class GUI
+    public sealed partial class AudioListener : Behaviour { }
+
+    public static partial class GUI
     {
         public static GUISkin skin { get; set; }
         public static bool Button(Rect position, string text) { return false; }

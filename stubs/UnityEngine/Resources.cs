@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         readonly byte[] data;
         public TextAsset() : this("") { }
@@ -27,13 +27,13 @@ namespace UnityEngine
         public override string ToString() { return text; }
     }
 
-    public class ResourceRequest : AsyncOperation
+    public partial class ResourceRequest : AsyncOperation
     {
         internal Object result;
         public Object asset { get { return result; } }
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 

@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
@@ -35,15 +35,20 @@ namespace UnityEngine
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
-    public static class Debug
+    public static partial class Debug
     {
         /// <summary>Stand-in only: every error and exception logged since the start, for the tests.</summary>
         public static readonly List<string> Errors = new List<string>();
+        /// <summary>Stand-in only: the last lines logged, for the log viewer.</summary>
+        public static readonly List<string> Recent = new List<string>();
         public static bool isDebugBuild { get { return true; } }
 
         static void Write(string kind, object message)
         {
-            Console.Error.WriteLine(kind + message);
+            string line = kind + message;
+            Recent.Add(line);
+            if (Recent.Count > 100) Recent.RemoveAt(0);
+            Console.Error.WriteLine(line);
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
@@ -73,34 +78,38 @@ namespace UnityEngine
         ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
     }
 
-    public static class Application
+    public static partial class Application
     {
-        static string dataPath;
+        static string persistentPath;
 
         /// <summary>From the HAWK_DATA_PATH environment variable, else ~/.hawk-puzzle-box.</summary>
         public static string persistentDataPath
         {
             get
             {
-                if (dataPath == null)
+                if (persistentPath == null)
                 {
                     string env = Environment.GetEnvironmentVariable("HAWK_DATA_PATH");
-                    dataPath = string.IsNullOrEmpty(env)
+                    persistentPath = string.IsNullOrEmpty(env)
                         ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".hawk-puzzle-box")
                         : Path.GetFullPath(env);
-                    Directory.CreateDirectory(dataPath);
+                    Directory.CreateDirectory(persistentPath);
                 }
-                return dataPath;
+                return persistentPath;
             }
         }
         /// <summary>Stand-in only: points persistentDataPath at another folder (each test uses its own).</summary>
         public static void SetPersistentDataPath(string path)
         {
-            dataPath = Path.GetFullPath(path);
-            Directory.CreateDirectory(dataPath);
+            persistentPath = Path.GetFullPath(path);
+            Directory.CreateDirectory(persistentPath);
             PlayerPrefs.Reload();
         }
         public static string version { get { return "1.4.0"; } }
+        public static string productName { get { return "PuzzleBox"; } }
+        public static string identifier { get { return "com.example.puzzlebox.puzzles"; } }
+        /// <summary>The program's folder: the editor-only paths of the code point into it.</summary>
+        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -115,7 +124,7 @@ namespace UnityEngine
         public static void Quit() { Console.WriteLine("[quit]"); }
     }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get { return 1080; } }
         public static int height { get { return 1920; } }
@@ -125,7 +134,7 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; }
     }
 
-    public static class SystemInfo
+    public static partial class SystemInfo
     {
         /// <summary>A device id made once and kept in the data folder.</summary>
         public static string deviceUniqueIdentifier
@@ -141,9 +150,19 @@ namespace UnityEngine
         public static string deviceModel { get { return "Hawk stand-in device"; } }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public partial struct LayerMask
+    {
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "ForwardUI", "OutUI", "DialogUI" };
+        public int value;
+        public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+    }
 
-    public static class PlayerPrefs
+    public static partial class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+    public static partial class PlayerPrefs
     {
         static Dictionary<string, object> values;
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }

@@ -10,7 +10,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
+    public partial struct Scene
     {
         readonly int h;
         internal Scene(int handle) { h = handle; }
@@ -26,7 +26,7 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() { return handle; }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         internal const int DontDestroyScene = -1;
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();

@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public partial class Transform : Component, IEnumerable
     {
         internal Transform parentTr;
         internal readonly List<Transform> children = new List<Transform>();
@@ -141,7 +141,7 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    public class RectTransform : Transform
+    public partial class RectTransform : Transform
     {
         public enum Edge { Left, Right, Top, Bottom }
         public enum Axis { Horizontal, Vertical }

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract partial class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public abstract partial class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
     }
@@ -31,7 +31,7 @@ namespace UnityEngine.UI
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 
-    public class Text : MaskableGraphic
+    public partial class Text : MaskableGraphic
     {
         string value = "";
         public virtual string text { get { return value; } set { this.value = value ?? ""; } }
@@ -48,7 +48,7 @@ namespace UnityEngine.UI
         public float preferredHeight { get { return (value.Count(c => c == '\n') + 1) * fontSize * lineSpacing; } }
     }
 
-    public class Image : MaskableGraphic
+    public partial class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
@@ -57,6 +57,8 @@ namespace UnityEngine.UI
         Sprite overrideValue;
         public Type type { get; set; }
         public FillMethod fillMethod { get; set; }
+        public enum OriginVertical { Bottom, Top }
+        public int fillOrigin { get; set; }
         public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
         float fill = 1f;
         public bool preserveAspect { get; set; }
@@ -66,16 +68,23 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour
+    public partial struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+    }
+
+    public partial class Selectable : UIBehaviour
     {
         bool interactableValue = true;
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.gray, colorMultiplier = 1f, fadeDuration = 0.1f };
         public bool interactable { get { return interactableValue; } set { interactableValue = value; } }
         public Graphic targetGraphic { get; set; }
         public bool IsInteractable() { return interactableValue && (GetComponentInParent<CanvasGroup>() == null || GetComponentInParent<CanvasGroup>().interactable); }
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public partial class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent clicked = new ButtonClickedEvent();
@@ -88,7 +97,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public partial class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool on;
@@ -126,7 +135,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour
+    public partial class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
@@ -138,7 +147,7 @@ namespace UnityEngine.UI
         public void UnregisterToggle(Toggle t) { toggles.Remove(t); }
     }
 
-    public class InputField : Selectable
+    public partial class InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -173,7 +182,7 @@ namespace UnityEngine.UI
 namespace UnityEngine
 {
     [Serializable]
-    public class RectOffset
+    public partial class RectOffset
     {
         public int left, right, top, bottom;
         public RectOffset() { }
@@ -185,13 +194,13 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public abstract class LayoutGroup : UIBehaviour
+    public abstract partial class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
         public TextAnchor childAlignment { get; set; }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
         public bool childControlWidth { get; set; }
@@ -200,10 +209,10 @@ namespace UnityEngine.UI
         public bool childForceExpandHeight { get; set; } = true;
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class GridLayoutGroup : LayoutGroup
+    public partial class GridLayoutGroup : LayoutGroup
     {
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
@@ -212,14 +221,14 @@ namespace UnityEngine.UI
         public int constraintCount { get; set; } = 2;
     }
 
-    public static class LayoutRebuilder
+    public static partial class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 
-    public class Dropdown : Selectable
+    public partial class Dropdown : Selectable
     {
-        public class OptionData
+        public partial class OptionData
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
@@ -258,4 +267,69 @@ namespace UnityEngine.UI
         public void AddOptions(List<Sprite> images) { foreach (Sprite s in images) options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); selected = 0; RefreshShownValue(); }
     }
+}
+
+namespace UnityEngine.UI
+{
+    public partial class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        float current, min, max = 1f;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public bool wholeNumbers { get; set; }
+        public float minValue { get { return min; } set { min = value; Set(current, false); } }
+        public float maxValue { get { return max; } set { max = value; Set(current, false); } }
+        public float value { get { return current; } set { Set(value, true); } }
+        public float normalizedValue { get { return Mathf.Approximately(min, max) ? 0f : Mathf.InverseLerp(min, max, current); } set { value = Mathf.Lerp(min, max, value); } }
+        public void SetValueWithoutNotify(float input) { Set(input, false); }
+        void Set(float v, bool notify)
+        {
+            v = Mathf.Clamp(v, min, max);
+            if (wholeNumbers) v = Mathf.Round(v);
+            if (v == current) return;
+            current = v;
+            if (notify) onValueChanged.Invoke(v);
+        }
+    }
+
+    public partial class ScrollRect : UIBehaviour
+    {
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public Vector2 velocity { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        Vector2 normalized = new Vector2(0f, 1f);
+        public Vector2 normalizedPosition { get { return normalized; } set { normalized = value; onValueChanged.Invoke(value); } }
+        public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
+        public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
+        public void StopMovement() { velocity = Vector2.zero; }
+    }
+
+    public partial class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public ScaleMode uiScaleMode { get; set; }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public ScreenMatchMode screenMatchMode { get; set; }
+        public float matchWidthOrHeight { get; set; }
+
+        /// <summary>The canvas scale factor Unity's CanvasScaler sets for the 1080x1920 screen.</summary>
+        void Update()
+        {
+            Canvas canvas = GetComponent<Canvas>();
+            if (canvas == null || uiScaleMode != ScaleMode.ScaleWithScreenSize) return;
+            float w = Screen.width / referenceResolution.x, h = Screen.height / referenceResolution.y;
+            float scale;
+            if (screenMatchMode == ScreenMatchMode.Expand) scale = Mathf.Min(w, h);
+            else if (screenMatchMode == ScreenMatchMode.Shrink) scale = Mathf.Max(w, h);
+            else scale = Mathf.Pow(2f, Mathf.Lerp(Mathf.Log(w, 2f), Mathf.Log(h, 2f), matchWidthOrHeight));
+            canvas.scaleFactor = scale;
+        }
+    }
+
+    public partial class GraphicRaycaster : UIBehaviour { }
 }

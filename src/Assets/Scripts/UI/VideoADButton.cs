@@ -1,3 +1,4 @@
+using Blendoku;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.Events;

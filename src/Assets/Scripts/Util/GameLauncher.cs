@@ -91,9 +91,10 @@ namespace Hawk
 
             // 初始化基础库模块
             MonoSingleton<UnityMainThreadDispatcher>.Instance.Initialize();
+            MonoSingleton<HawkSceneManager>.Instance.Initialize();
             MonoSingleton<NetManager>.Instance.Initialize(timeOut: clientConfig.httpTimeOut);
             Singleton<ReportError>.Instance.Initialize(debug: clientConfig.isTest);
-            MonoSingleton<DownLoadManager>.Instance.Initialize(maxDowns: clientConfig.maxDownloads, maxErrorDowns: clientConfig.maxErrorDownloads, useLog: clientConfig.useLog);
+            MonoSingleton<DownLoadManager>.Instance.Initialize(_maxNumberOfDownloads: clientConfig.maxDownloads, _maxNumberOfError: clientConfig.maxErrorDownloads, useLog: clientConfig.useLog);
 
             ConfigVersion.Initialize();
 
@@ -212,7 +213,7 @@ namespace Hawk
             //客户端启动完成dev统计
             PbAnalytics.LogAppEvent(enFirebase.on_end_loading, new Dictionary<string, object>() { { "isTest", ClientVersion.IsTestClient.ToString() } });
 
-            LauncherView.SetProgress("进入游戏", 100, changeClick: () =>
+            LauncherView.SetProgress("进入游戏", 100, action: () =>
             {
                 HawkSceneManager.DelayLoadToHome(0, false, () =>
                 {

@@ -21,6 +21,11 @@ namespace Hawk
         {
         }
 
+        public static ContextManager Instance
+        {
+            get { return Singleton<ContextManager>.Instance; }
+        }
+
         public BaseContext GetPopPreContext ()
         {
             return popPreContext;

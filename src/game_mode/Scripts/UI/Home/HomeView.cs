@@ -48,7 +48,7 @@ public class HomeView : AnimateView
         isFireHome = true;
         //发送firebase事件
         string state = string.Empty;
-        if (PatchManager.EnPatchState == EnPatchState.Succ)
+        if (PatchManager.EnPatchState == enPatchState.Success)
         {
             state = "UpdateSuccess";
         }
@@ -175,7 +175,7 @@ public class HomeView : AnimateView
             bool isUnLocked = GameData.Instance.mGameUnlockData.IsUnlock(gameInfo.GameType);
             bool isTempUnlocked = GameData.Instance.mTempUnlockData.IsUnlock(gameInfo.GameType);
 
-            GameObject obj = GameObject.Instantiate<GameObject>(gamePrefab);
+            GameObject obj = Instantiate(gamePrefab);
             obj.SetActive(false);
             obj.name = gameInfo.GameType;
             obj.transform.SetParent(group.transform);
@@ -230,7 +230,7 @@ public class HomeView : AnimateView
         }
 
         //Comming Soon的占位
-        GameObject obje = GameObject.Instantiate<GameObject>(gamePrefab);
+        GameObject obje = Instantiate(gamePrefab);
         obje.SetActive(false);
         obje.name = "Coming soon";
         obje.transform.SetParent(group.transform);
@@ -460,7 +460,7 @@ public class HomeView : AnimateView
             {
                 FlyPanelController.showFlyAnim(startPoint.transform.position, startPoint.transform.position, endPoint.transform.position, diffValue, (coinType, animTime) =>
                 {
-                    if (coinType == FlyPanelController.CoinType.Current)
+                    if (coinType == FlyPanelController.CoinType.First)
                     {
                         txtCoin.DoIntValueTween(oldCoin, newCoin, animTime);
                         goldInfoUI.showCoinReachAnim(animTime);

@@ -96,7 +96,7 @@ public class MissionItemDailyVideo : MissionItemDailyBase
         else
         {
             Hawk.Singleton<Hawk.ContextManager>.Instance.PopAll();
-            HawkSceneManager.DelayLoadToHome();
+            HawkSceneManager.DelayLoadToHome(0);
         }
     }
 }

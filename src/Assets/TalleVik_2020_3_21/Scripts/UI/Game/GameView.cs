@@ -347,7 +347,7 @@ public class GameView : AnimateView
         {
             FlyPanelController.showFlyAnim(startPoint.transform.position, startPoint.transform.position, endPoint.transform.position, delta, delegate (FlyPanelController.CoinType coinType, float animTime)
             {
-                if (coinType == FlyPanelController.CoinType.Cur)
+                if (coinType == FlyPanelController.CoinType.First)
                 {
                     txtGold.DoIntValueTween(beforeValue, afterValue, animTime);
                     goldInfoUI.showCoinReachAnim(animTime);

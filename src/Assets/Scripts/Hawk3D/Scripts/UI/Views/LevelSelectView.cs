@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Blendoku;
 using UnityEngine;
 using Hawk;
 using UnityEngine.UI;

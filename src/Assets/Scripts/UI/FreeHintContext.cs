@@ -1,0 +1,8 @@
+using Hawk;
+
+public class FreeHintContext : BaseContext
+{
+    public FreeHintContext() : base(UIType.FreeHintView)
+    {
+    }
+}

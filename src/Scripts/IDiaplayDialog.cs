@@ -1,0 +1,9 @@
+/// <summary>
+/// 由 DialogLogic 按优先级弹出的对话框
+/// </summary>
+public interface IDiaplayDialog
+{
+    bool NeedShow();
+
+    bool Show();
+}
