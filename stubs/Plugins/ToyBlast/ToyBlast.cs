@@ -1,0 +1,6 @@
+// Stand-in for the third-party library of namespace ToyBlast: the project only names the namespace in a using line and
+// uses none of its types, so it holds no API.
+namespace ToyBlast
+{
+    internal static class ToyBlastNamespace { }
+}
