@@ -106,7 +106,7 @@ namespace FancyScrollView
     /// <summary>Holds the scroll position and moves it to an index over a time (ease out cubic), reporting each change.</summary>
     public class ScrollPositionController : MonoBehaviour
     {
-        [SerializeField] bool loop;
+        [SerializeField] bool loop = false;
 
         Action<float> onUpdatePosition;
         int dataCount;
