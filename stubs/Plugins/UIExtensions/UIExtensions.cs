@@ -11,10 +11,21 @@ namespace UnityEngine.UI.Extensions
 {
     public class UILineRenderer : MaskableGraphic
     {
-        public float LineThickness { get; set; } = 2f;
+        [SerializeField] float lineThickness = 2f;
+        [SerializeField] Vector2[] m_points = new Vector2[0];
+
+        public float LineThickness
+        {
+            get { return lineThickness; }
+            set { lineThickness = value; }
+        }
 
         /// <summary>The line's points, in this graphic's local space.</summary>
-        public Vector2[] Points { get; set; } = new Vector2[0];
+        public Vector2[] Points
+        {
+            get { return m_points; }
+            set { m_points = value ?? new Vector2[0]; }
+        }
     }
 
     [RequireComponent(typeof(UILineRenderer))]
@@ -36,7 +47,13 @@ namespace UnityEngine.UI.Extensions
 
     public class NicerOutline : UIBehaviour
     {
-        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
+        [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+
+        public Color effectColor
+        {
+            get { return m_EffectColor; }
+            set { m_EffectColor = value; }
+        }
     }
 }
 
@@ -47,7 +64,7 @@ namespace UnityEngine.UI.Extensions.ColorPicker
 
     public class ColorPickerControl : MonoBehaviour
     {
-        Color current = Color.white;
+        [SerializeField] Color current = Color.white;
 
         public ColorChangedEvent onValueChanged = new ColorChangedEvent();
 
