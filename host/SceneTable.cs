@@ -10,8 +10,14 @@ namespace Host
     /// that let its code run) and the serialized values its code needs. Stands in for the project's scene files.</summary>
     public static class SceneTable
     {
+        /// <summary>Blowfish key and IV of the section files (GameLauncher's serialized iv and key).</summary>
+        public const string SectionKey = "HawkPuzzleBox2020";
+        public const string SectionIv = "hawkbox8";
+
         public static void Register()
         {
+            Engine.Scenes["GameLauncher"] = GameLauncherScene;
+            Engine.Scenes["Home"] = HomeScene;
             Engine.Scenes["SudokuGen"] = SudokuGenScene;
         }
 
@@ -29,10 +35,20 @@ namespace Host
             return Node(name, parent).AddComponent<T>();
         }
 
-        static Camera MainCamera()
+        /// <summary>Sets a serialized field as the scene file would, private ones included.</summary>
+        static void Set(object target, string field, object value)
         {
-            var cam = Add<Camera>("Main Camera", null);
-            cam.tag = "MainCamera";
+            System.Type t = target.GetType();
+            System.Reflection.FieldInfo f = null;
+            for (; f == null && t != null; t = t.BaseType)
+                f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            f.SetValue(target, value);
+        }
+
+        static Camera MainCamera(string name = "Main Camera", string tag = "MainCamera", Transform parent = null)
+        {
+            var cam = Add<Camera>(name, parent);
+            cam.tag = tag;
             cam.orthographic = true;
             cam.orthographicSize = UnityEngine.Screen.height / 200f;
             cam.transform.position = new Vector3(0, 0, -10);
@@ -73,6 +89,39 @@ namespace Host
         }
 
         // ---------- scenes ----------
+
+        /// <summary>The launch scene: the launcher config, the persistent root "HawkMain" (GameLauncher, which keeps it
+        /// across scene loads) holding the UI root, the UI camera, the launcher's progress view and the event system.</summary>
+        static void GameLauncherScene()
+        {
+            var ctl = Node("GameLauncherConfigCtl", null).AddComponent<GameLauncherConfigCtl>();
+            ctl.gameLauncherConfig = Resources.Load<GameLauncherConfig>("GameLauncherConfig");
+
+            GameObject main = Node("HawkMain", null);
+            var launcher = main.AddComponent<Hawk.GameLauncher>();
+            Set(launcher, "iv", SectionIv);
+            Set(launcher, "key", SectionKey);
+            launcher.debugViewPrefab = Resources.Load<GameObject>("DebugView");
+
+            MainCamera("UICamera", "uiCamera", main.transform);
+            var root = Node("CanvasRoot", main.transform).GetComponent<RectTransform>();
+            root.anchorMin = Vector2.zero;
+            root.anchorMax = Vector2.one;
+            root.sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
+
+            GameObject launcherView = Node("LauncherView", main.transform);
+            launcherView.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
+            var view = launcherView.AddComponent<LauncherView>();
+            Set(view, "sliderProgress", Add<Slider>("Slider", launcherView.transform));
+            Set(view, "txtProgress", Label("Text", launcherView.transform, ""));
+            Add<EventSystem>("EventSystem", main.transform);
+        }
+
+        /// <summary>The Home scene: only its camera; the screens live under the persistent CanvasRoot.</summary>
+        static void HomeScene()
+        {
+            MainCamera();
+        }
 
         /// <summary>The Sudoku puzzle generator tool: a grid of 81 cells, the blank count and three buttons.</summary>
         static void SudokuGenScene()

@@ -167,9 +167,18 @@ namespace Host
                 else if (c is Text) sb.Append(" \"" + Escape(((Text)c).text) + "\"");
                 else if (c is Toggle) sb.Append(((Toggle)c).isOn ? " [on]" : " [off]");
                 else if (c is Button) sb.Append(((Button)c).interactable ? " [button]" : " [button, disabled]");
-                else if (c is MonoBehaviour && c.GetType().Assembly != typeof(MonoBehaviour).Assembly) sb.Append(" <" + c.GetType().Name + ">");
+                else if (c is Slider) sb.Append(string.Format(CultureInfo.InvariantCulture, " [slider {0:0.##}/{1:0.##}]", ((Slider)c).value, ((Slider)c).maxValue));
+                else if (c is Image && ((Image)c).sprite != null) sb.Append(" [image " + ((Image)c).sprite.name + "]");
+                if (c is MonoBehaviour && c.GetType().Assembly != typeof(MonoBehaviour).Assembly && !IsMarker(c.GetType())) sb.Append(" <" + c.GetType().Name + ">");
             }
             return sb.ToString();
+        }
+
+        // a component class with no members of its own only marks its object
+        static bool IsMarker(System.Type t)
+        {
+            return t.GetMembers(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)
+                .All(m => m is System.Reflection.ConstructorInfo);
         }
 
         static string Escape(string s) { return s.Replace("\n", "\\n"); }

@@ -133,13 +133,16 @@ namespace UnityEngine
                 var list = new List<MemberInfo>();
                 for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsSerialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType)) list.Insert(0, f);
+                        if (IsSerialized(f)) list.Insert(0, f);
                 return list;
             }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
             {
                 JsonProperty p = base.CreateProperty(member, ms);
                 p.Readable = p.Writable = true;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Converter = new AssetReference();
+                Type item = p.PropertyType.IsArray ? p.PropertyType.GetElementType() : p.PropertyType.IsGenericType ? p.PropertyType.GetGenericArguments()[0] : null;
+                if (item != null && typeof(Object).IsAssignableFrom(item)) p.ItemConverter = new AssetReference();
                 return p;
             }
             protected override JsonObjectContract CreateObjectContract(Type objectType)
@@ -147,6 +150,20 @@ namespace UnityEngine
                 JsonObjectContract c = base.CreateObjectContract(objectType);
                 if (c.DefaultCreator == null && !objectType.IsAbstract) c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
                 return c;
+            }
+        }
+
+        /// <summary>The stand-in's form of an asset reference in a data asset: the asset's Resources path (null for none).</summary>
+        class AssetReference : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
+            }
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                if (value == null) writer.WriteNull(); else writer.WriteValue(((Object)value).name);
             }
         }
 

@@ -12,6 +12,11 @@ public class PromotionUtil
     /// <summary>When the promotion shown now was shown (milliseconds since 1970, as text).</summary>
     public string timeStamp;
 
+    /// <summary>Whether a promotion (its store link and image) has been loaded; never here.</summary>
+    public bool isLoaded;
+    public string gameUrl;
+    public UnityEngine.Sprite image;
+
     public void init(string appName, string platform)
     {
         this.appName = appName;
