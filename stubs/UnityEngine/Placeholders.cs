@@ -131,6 +131,7 @@ namespace UnityEngine.StandIn
                 if (existing != null) return existing;
             }
             if (!isGo && !CanCreate(t) && !typeof(Transform).IsAssignableFrom(t)) return null;
+            if (isGo && f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return Asset(Plain(f.Name));
             Transform child = CreatePath(mb.transform, Plain(f.Name));
             if (isGo) return child.gameObject;
             if (typeof(Transform).IsAssignableFrom(t)) return child;

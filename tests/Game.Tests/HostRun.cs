@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A program run as a user starts it: its own data and working folders, the scene from the host's table.</summary>
+    /// <summary>A program run as a user starts it: its own data and working folders, the scene from the host's table
+    /// (no scene: only the fresh folders and engine, for the rules the jobs rest on).</summary>
     public sealed class HostRun : IDisposable
     {
         public readonly string Folder;
@@ -22,6 +23,11 @@ namespace Game.Tests
             Directory.SetCurrentDirectory(Folder);
             Application.SetPersistentDataPath(Path.Combine(Folder, "data"));
             Debug.Errors.Clear();
+            if (scene == null)
+            {
+                UnityEngine.StandIn.Engine.Reset();
+                return;
+            }
             Shell = Shell.Start(scene);
             Assert.NotNull(Shell);
         }
