@@ -5,7 +5,7 @@ namespace Plumber
 
     public enum ELevelStatu
     {
-        Templete,Prefab,Json
+        Templete,Prefab,Json,LoadLevelFailure,Success
     }
 
     public class LoadLevelObj

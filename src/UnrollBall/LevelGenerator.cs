@@ -471,7 +471,7 @@ namespace UnrollBall
             if (point.Equals (startPoint) || point.Equals (endPoint)) {
                 return;
             }
-            if (HasItem (point)) {
+            if (!HasItem (point)) {
                 return;
             }
             if (lockPoints.Contains (point)) {

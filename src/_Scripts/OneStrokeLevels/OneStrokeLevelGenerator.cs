@@ -611,8 +611,8 @@ public class OneStrokeLevelGenerator : MonoBehaviour
                         directionNodeIndexs.RemoveAt(i + 1);
                         directionNodeIndexs.RemoveAt(i);
 
-                        string nodeLinesString = OneStrokeNodeLines.getNodeLinesString(startNode1, endNode2);
-                        nodeLines[nodeLinesString].disableArrow();
+                        string clearNodeLinesString = OneStrokeNodeLines.getNodeLinesString(startNode1, endNode2);
+                        nodeLines[clearNodeLinesString].disableArrow();
                     }
                     return;
                 }

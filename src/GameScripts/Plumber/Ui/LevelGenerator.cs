@@ -103,7 +103,7 @@ namespace Plumber
                     emptyTransList.Add(ep);
 
                     PipePoint pp = t.GetOrAddComponent<PipePoint>();
-                    var data = pp.SetValue(x, y, v);
+                    pp.SetValue(x, y, v);
                     var pc = t.GetOrAddComponent<PipeColor>();
                 }
             }
