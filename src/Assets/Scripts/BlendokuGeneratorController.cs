@@ -21,7 +21,7 @@ public class BlendokuGeneratorController : MonoBehaviour
     private int CurrentLevelNum = 0;
     private BlendokuItemManager _blendokuItemManager;
 
-    private List<LevelData> levelDataList = new List<LevelData>();
+    private List<Blendoku.LevelData> levelDataList = new List<Blendoku.LevelData>();
 
     public static Step currentStep = Step.None;
     // Start is called before the first frame update
@@ -64,7 +64,7 @@ public class BlendokuGeneratorController : MonoBehaviour
     private void ShowLevelData()
     {
         if (CurrentLevelNum == 0) return;
-        LevelData levelData = levelDataList[CurrentLevelNum - 1];
+        Blendoku.LevelData levelData = levelDataList[CurrentLevelNum - 1];
         cellCount = levelData.getItemSize();
         _blendokuItemManager.setCellCount(cellCount);
         cellDropdown.value = cellCount - 5;
@@ -242,7 +242,7 @@ public class BlendokuGeneratorController : MonoBehaviour
 
     private void WriteLevelData()
     {
-        LevelData levelData = new LevelData();
+        Blendoku.LevelData levelData = new Blendoku.LevelData();
         levelData.setType(gameType);
         levelData.setItemSize(cellCount);
         List<ItemController> itemControllers = _blendokuItemManager.GetSelectItemList();
@@ -276,7 +276,7 @@ public class BlendokuGeneratorController : MonoBehaviour
         TextWriter tw = new StreamWriter(Directory.GetCurrentDirectory() + "/leveldata.txt", true, System.Text.Encoding.ASCII);
         foreach (var item in levelDataList)
         {
-            String id = LevelData.SerializeData(item);
+            String id = Blendoku.LevelData.SerializeData(item);
             tw.WriteLine(id);
         }
         tw.Flush();
@@ -312,7 +312,7 @@ public class BlendokuGeneratorController : MonoBehaviour
 
                 if (content != null && content != string.Empty)
                 {
-                    levelDataList.Add(LevelData.ParseData(content));
+                    levelDataList.Add(Blendoku.LevelData.ParseData(content));
                 }
                 else
                 {

@@ -21,7 +21,7 @@ public class BlendokuController : MonoBehaviour
      
     private GameItemController selectedItem = null; 
 
-    private LevelData currentLevelData;
+    private Blendoku.LevelData currentLevelData;
 
     public static BlendokuController Instance;
 
@@ -54,7 +54,7 @@ public class BlendokuController : MonoBehaviour
     
     private bool isGameComplete = false;
     
-    private List<LevelData> levelDataList = new List<LevelData>();
+    private List<Blendoku.LevelData> levelDataList = new List<Blendoku.LevelData>();
 
     private Vector3 originGuideDescPosition;
 
@@ -180,7 +180,7 @@ public class BlendokuController : MonoBehaviour
         
         foreach (var item in levelStrs)
         {
-            levelDataList.Add(LevelData.ParseData(item));
+            levelDataList.Add(Blendoku.LevelData.ParseData(item));
         }
     }
 
@@ -789,7 +789,7 @@ public class BlendokuController : MonoBehaviour
         GuideLayout.SetActive(false);
         isGuideShowing = false;
         isClickable = true;
-        answerControlList[startGuideIndex].showCycle(cycleImage, false);
+        answerControlList[System.Math.Max(startGuideIndex - 1, 0)].showCycle(cycleImage, false);
         selectedItem = null;
         HideGuideHand();
     }

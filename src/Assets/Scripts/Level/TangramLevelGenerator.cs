@@ -681,7 +681,7 @@ public class TangramLevelGenerator : MonoBehaviour
         }
         if (isDelete)
         {
-            deleteUnNeededPos(vertexs);
+            return deleteUnNeededPos(vertexs);
         }
 
         return true;

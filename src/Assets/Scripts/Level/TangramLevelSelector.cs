@@ -95,7 +95,7 @@ public class TangramLevelSelector : MonoBehaviour
         TangramChapterData tangramChapterData = TangramLevelManager.LoadChapterDataFromGenerator(chapter);
         if (tangramChapterData != null)
         {
-            levels.Clear();
+            this.levels.Clear();
             selectedIndex.Clear();
 
 

@@ -1,0 +1,5 @@
+using Hawk;
+
+public class BlendokuGuideContext : BaseContext {
+    public BlendokuGuideContext() : base(UIType.BlendokuGuideView) { }
+}
