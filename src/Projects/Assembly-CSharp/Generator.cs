@@ -98,7 +98,7 @@ public class Generator : MonoBehaviour
         List<string> colorPair = new List<string>();
         for (int i = 0; i < pairCount * 2; i++)
         {
-            var random = Random.Range(0, vertexList.Count - 1);
+            var random = Random.Range(0, vertexList.Count);
             colorPair.Add(vertexList[random].name);
             vertexList.RemoveAt(random);
         }

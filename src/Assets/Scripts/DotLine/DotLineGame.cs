@@ -361,7 +361,7 @@ namespace DotLine
             }
             foreach (Point point in points)
             {
-                DotLineBackground dotItem = GetDotItem(point.x, point.y);
+                DotItem dotItem = GetDotItem(point.x, point.y);
                 dotItem.ShowSuccessAnim(gameSuccessTime);
             }
             Invoke("GameSuccessAnimEnd", gameSuccessTime);

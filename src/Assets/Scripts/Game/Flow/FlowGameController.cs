@@ -79,6 +79,7 @@ public class FlowGameController : MonoBehaviour
     protected virtual void Start()
     {
         isGuide = LevelManager.isGuideLevel();
+        LevelInfo = FlowLevelManager.getLevel(LevelManager.currentSection, LevelManager.currentLevel);
         initGraph();
         if (isGuide) {
             StartCoroutine(ShowLevelGuide());
@@ -342,6 +343,7 @@ public class FlowGameController : MonoBehaviour
         unfillTipShowed = false;
         isGuide = false;
         hintPathCache.Clear();
+        LevelInfo = FlowLevelManager.getLevel(LevelManager.currentSection, LevelManager.currentLevel);
         initGraph();
     }
 
@@ -403,7 +405,6 @@ public class FlowGameController : MonoBehaviour
     }
 
     protected void initGraph() {
-        LevelInfo = FlowLevelManager.getLevel(LevelManager.currentSection, LevelManager.currentLevel);
 
         //销毁上个关卡的节点
         foreach (var kv in vertexToUI) {
