@@ -216,7 +216,7 @@ public class BlocksAreaUtils : MonoBehaviour
         }
         else if (pos.x - gameAreaStartPos.x < 0)
         {
-            if (Mathf.Abs(pos.x - gameAreaStartPos.x) - column * cellWidth >= cellWidth / 2)
+            if (Mathf.Abs(pos.x - gameAreaStartPos.x) + column * cellWidth >= cellWidth / 2)
             {
                 //多加半个格子
                 column--;
@@ -235,7 +235,7 @@ public class BlocksAreaUtils : MonoBehaviour
         //保证小于0的情况下，也是正确的行列数
         else if (pos.y - gameAreaStartPos.y < 0)
         {
-            if (Mathf.Abs(pos.y - gameAreaStartPos.y) - row * cellWidth >= cellWidth / 2)
+            if (Mathf.Abs(pos.y - gameAreaStartPos.y) + row * cellWidth >= cellWidth / 2)
             {
                 //多加半个格子
                 row--;

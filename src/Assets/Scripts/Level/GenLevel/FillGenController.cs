@@ -239,7 +239,7 @@ public class FillGenController : MonoBehaviour
 
     }
 
-    private void save()
+    public void save()
     {
         if (!canSave)
         {
