@@ -145,5 +145,7 @@ namespace UnityEngine
         public Material(Material source) { name = source.name; color = source.color; renderQueue = source.renderQueue; }
         public Color color { get; set; } = Color.white;
         public int renderQueue { get; set; } = 2000;
+        public Texture mainTexture { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
     }
 }

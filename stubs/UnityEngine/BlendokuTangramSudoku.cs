@@ -1,6 +1,5 @@
 // Part of the engine stand-in, for the Blendoku, Tangram and Sudoku code: Mesh (vertices, uv, triangles), MeshFilter
-// (whose mesh is the filter's own copy, as Unity instantiates it on first access), MeshRenderer, a material's main
-// texture and its scale, and LayoutUtility's preferred height. Nothing is drawn.
+// (whose mesh is the filter's own copy, as Unity instantiates it on first access) and MeshRenderer. Nothing is drawn.
 using System;
 
 namespace UnityEngine
@@ -117,26 +116,4 @@ namespace UnityEngine
     {
     }
 
-    public partial class Material
-    {
-        public Texture mainTexture { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-    }
-}
-
-namespace UnityEngine.UI
-{
-    public static partial class LayoutUtility
-    {
-        /// <summary>The preferred height the layout elements on the object ask for (its texts here), 0 when none.</summary>
-        public static float GetPreferredHeight(RectTransform rect)
-        {
-            float height = 0f;
-            foreach (Text text in rect.GetComponents<Text>())
-            {
-                if (text.enabled) height = Math.Max(height, text.preferredHeight);
-            }
-            return height;
-        }
-    }
 }

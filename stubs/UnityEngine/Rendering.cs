@@ -168,6 +168,17 @@ namespace UnityEngine
 
     public partial class SpriteRenderer : Renderer
     {
+        Vector2? drawSize;
+        /// <summary>The drawn size: the sprite's own size until it is set.</summary>
+        public Vector2 size
+        {
+            get
+            {
+                if (drawSize.HasValue) return drawSize.Value;
+                return sprite == null ? Vector2.zero : (Vector2)sprite.bounds.size;
+            }
+            set { drawSize = value; }
+        }
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
@@ -186,6 +197,7 @@ namespace UnityEngine
         public Vector3 GetPosition(int index) { return points[index]; }
         public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, points, positions.Length); }
         public int GetPositions(Vector3[] positions) { Array.Copy(points, positions, Math.Min(points.Length, positions.Length)); return points.Length; }
+        public float widthMultiplier { get; set; } = 1f;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
@@ -196,6 +208,20 @@ namespace UnityEngine
     public sealed partial class GUISkin : Object { }
 
     public sealed partial class AudioListener : Behaviour { }
+
+    public partial class GUIUtility
+    {
+        /// <summary>No IMGUI control is ever hot here.</summary>
+        public static int hotControl { get; set; }
+    }
+
+    /// <summary>Editor drawing: keeps its colour and draws nothing.</summary>
+    public static partial class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawIcon(Vector3 center, string name) { }
+    }
 
     public static partial class GUI
     {

@@ -226,6 +226,25 @@ namespace UnityEngine.UI
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
     }
 
+    public static partial class LayoutUtility
+    {
+        /// <summary>The largest preferred height of the layout elements on the object (its Texts and Images); 0 without any.</summary>
+        public static float GetPreferredHeight(RectTransform rect)
+        {
+            float height = 0f;
+            foreach (Text text in rect.GetComponents<Text>())
+            {
+                if (text.enabled) height = Mathf.Max(height, text.preferredHeight);
+            }
+            foreach (Image image in rect.GetComponents<Image>())
+            {
+                Sprite sprite = image.overrideSprite;
+                if (image.enabled && sprite != null) height = Mathf.Max(height, sprite.rect.height * 100f / sprite.pixelsPerUnit);
+            }
+            return height;
+        }
+    }
+
     public partial class Dropdown : Selectable
     {
         public partial class OptionData

@@ -1,9 +1,9 @@
-using UnityEngine;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// Escape (Unblock Me) 棋盘上的一个方块: 从起点沿朝向占 length 个格子, 只能沿朝向移动.
-/// 位置 x 为行, y 为列.
+/// 华容道（Unblock Me）棋盘上的一个滑块，坐标为 (行, 列)
+/// 水平的滑块从起点向右（列增加）延伸，垂直的滑块从起点向下（行增加）延伸
 /// </summary>
 public class Block
 {
@@ -15,43 +15,34 @@ public class Block
     {
         orientation = o;
         ID = id;
-        Vector2 step = o == Orientation.Horizontal ? new Vector2(0, 1) : new Vector2(1, 0);
+        Vector2 step = o == Orientation.Horizontal ? Vector2Imp.Right : Vector2Imp.Down;
         for (int i = 0; i < length; i++)
         {
             allPosition.Add(startPos + step * i);
         }
     }
 
-    private Block()
-    {
-    }
-
     public Block clone()
     {
-        var result = new Block();
-        result.ID = ID;
-        result.orientation = orientation;
-        result.allPosition = new List<Vector2>(allPosition);
-        return result;
+        return new Block(orientation, allPosition[0], allPosition.Count, ID);
     }
 
-    //所有格子一起平移
-    public void move(Vector2 move)
+    public void move(Vector2 delta)
     {
         for (int i = 0; i < allPosition.Count; i++)
         {
-            allPosition[i] += move;
+            allPosition[i] += delta;
         }
     }
 
-    //横向方块只能左右(y)移动, 纵向方块只能上下(x)移动
+    //水平的滑块只能在行内移动，垂直的滑块只能在列内移动
     public bool isMoveDirectionValid(Vector2 move)
     {
         if (orientation == Orientation.Horizontal)
         {
-            return move.x == 0 && move.y != 0;
+            return move.getIntX() == 0;
         }
-        return move.y == 0 && move.x != 0;
+        return move.getIntY() == 0;
     }
 
     public override bool Equals(object obj)

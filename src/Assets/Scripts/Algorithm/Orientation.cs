@@ -1,6 +1,4 @@
-/// <summary>
-/// 方块的朝向: Horizontal 沿列方向 (y) 摆放, Vertical 沿行方向 (x) 摆放
-/// </summary>
+//滑块的方向：水平的滑块只能左右移动，垂直的滑块只能上下移动
 public enum Orientation
 {
     Horizontal,
