@@ -2,29 +2,9 @@ using UnityEngine;
 
 namespace NumberLink
 {
-    //数字之间的一条连线
-    public class LineItem : MonoBehaviour
+    //数字之间的一条连线 (宽度, 颜色, 顶点同 Kami 的连线)
+    public class LineItem : Kami.KamiLineItem
     {
-        public LineRenderer lineRenderer;
-
-        public void SetLineWidth(float lineWidth)
-        {
-            lineRenderer.startWidth = lineWidth;
-            lineRenderer.endWidth = lineWidth;
-        }
-
-        public void SetLineColor(Color color)
-        {
-            lineRenderer.startColor = color;
-            lineRenderer.endColor = color;
-        }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            lineRenderer.positionCount = positions.Length;
-            lineRenderer.SetPositions(positions);
-        }
-
         public void SetPositions(Vector3[] positions, Color color)
         {
             SetLineColor(color);

@@ -5,6 +5,7 @@ using System.Linq;
 using SimplePool;
 using UnityEngine;
 using UnityEngine.UI;
+using Kami;
 
 namespace DotLine
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 using System;
+using Kami;
 namespace DotLine
 {
     public class TouchLines

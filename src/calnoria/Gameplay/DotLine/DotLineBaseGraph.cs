@@ -3,6 +3,7 @@ using UnityEngine;
 using System;
 using SimplePool;
 using DG.Tweening;
+using Kami;
 
 namespace DotLine
 {

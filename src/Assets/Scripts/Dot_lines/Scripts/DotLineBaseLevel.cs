@@ -4,6 +4,7 @@ using DG.Tweening;
 using SimplePool;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using Kami;
 
 namespace DotLine
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
+using Kami;
 
 namespace DotLine
 {
@@ -10,13 +11,6 @@ namespace DotLine
     /// </summary>
     public static class GameUtils
     {
-        /// <summary>
-        /// 将两个数值，类似(13, 21)，
-        /// 合并成 13 & 511后左移9位 | 21 & 511的形式
-        /// 这种方式最多可以接受 2^9 也就是512的值相加
-        /// </summary>
-        private const int COMBINE_SHIFT = 9;
-        private const int COMBINE_MASK = 511;
         //判断点在线上, 相交, 重叠时允许的误差
         private const float TOLERANCE = 0.001f;
         //交叉点坐标保留的小数位
@@ -28,19 +22,20 @@ namespace DotLine
         private const float BOUNCE_DURATION = 0.3f;
         private const int BOUNCE_SEGMENT_NUM = 20;
 
+        /// <summary>
+        /// 将两个数值合并成一个整数 (与 Kami 相同的合并方式)
+        /// </summary>
         public static int CombinePointToInt(int x, int y)
         {
-            return ((x & COMBINE_MASK) << COMBINE_SHIFT) | (y & COMBINE_MASK);
+            return Kami.GameUtils.CombinePointToInt(x, y);
         }
 
         /// <summary>
-        /// 将整形拆分成数值类型的值
+        /// 将整形拆分成数值类型的值 (与 Kami 相同的合并方式)
         /// </summary>
         public static Point SplitIntToPoint(int value)
         {
-            int x = ((value >> COMBINE_SHIFT) & COMBINE_MASK);
-            int y = (value & COMBINE_MASK);
-            return new Point(x, y);
+            return Kami.GameUtils.SplitIntToPoint(value);
         }
 
         /// <summary>

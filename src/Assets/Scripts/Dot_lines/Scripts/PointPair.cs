@@ -1,3 +1,5 @@
+using Kami;
+
 namespace DotLine
 {
     /// <summary>
