@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>The scene table: for each scene the code loads, the root objects and components it holds (the fewest
     /// that let its code run) and the serialized values its code needs. Stands in for the project's scene files.</summary>
-    public static class SceneTable
+    public static partial class SceneTable
     {
         /// <summary>Blowfish key and IV of the section files (GameLauncher's serialized iv and key).</summary>
         public const string SectionKey = "HawkPuzzleBox2020";
@@ -19,6 +19,8 @@ namespace Host
             Engine.Scenes["GameLauncher"] = GameLauncherScene;
             Engine.Scenes["Home"] = HomeScene;
             Engine.Scenes["SudokuGen"] = SudokuGenScene;
+            RegisterBlocks();
+            RegisterViews();
         }
 
         // ---------- helpers ----------
@@ -53,6 +55,35 @@ namespace Host
             cam.orthographicSize = UnityEngine.Screen.height / 200f;
             cam.transform.position = new Vector3(0, 0, -10);
             return cam;
+        }
+
+        /// <summary>A UI rectangle: its pivot, size and place in its parent.</summary>
+        static RectTransform UIRect(string name, Transform parent, Vector2 pivot, Vector2 size, Vector2 position)
+        {
+            var rt = Node(name, parent).GetComponent<RectTransform>();
+            rt.pivot = pivot;
+            rt.sizeDelta = size;
+            rt.localPosition = position;
+            return rt;
+        }
+
+        /// <summary>A canvas drawn by the camera (screen space), as the game scenes have it.</summary>
+        static Canvas CameraCanvas(string name, Camera camera)
+        {
+            var canvas = Add<Canvas>(name, null);
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.planeDistance = 10; // the plane z = 0, where the code puts the world points it computes
+            canvas.worldCamera = camera;
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            return canvas;
+        }
+
+        /// <summary>A prefab asset (not in any scene) built by the given content.</summary>
+        static GameObject Prefab(string name, Action<GameObject> content)
+        {
+            GameObject go = Placeholders.Asset(name, false);
+            content(go);
+            return go;
         }
 
         static Canvas ScreenCanvas(string name)
@@ -104,10 +135,7 @@ namespace Host
             launcher.debugViewPrefab = Resources.Load<GameObject>("DebugView");
 
             MainCamera("UICamera", "uiCamera", main.transform);
-            var root = Node("CanvasRoot", main.transform).GetComponent<RectTransform>();
-            root.anchorMin = Vector2.zero;
-            root.anchorMax = Vector2.one;
-            root.sizeDelta = new Vector2(UnityEngine.Screen.width, UnityEngine.Screen.height);
+            Node("CanvasRoot", main.transform);
 
             GameObject launcherView = Node("LauncherView", main.transform);
             launcherView.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;

@@ -169,9 +169,25 @@ namespace Host
                 else if (c is Button) sb.Append(((Button)c).interactable ? " [button]" : " [button, disabled]");
                 else if (c is Slider) sb.Append(string.Format(CultureInfo.InvariantCulture, " [slider {0:0.##}/{1:0.##}]", ((Slider)c).value, ((Slider)c).maxValue));
                 else if (c is Image && ((Image)c).sprite != null) sb.Append(" [image " + ((Image)c).sprite.name + "]");
+                else if (c is SpriteRenderer && ((SpriteRenderer)c).sprite != null && ((SpriteRenderer)c).color.a > 0) sb.Append(" [sprite " + ((SpriteRenderer)c).sprite.name + "]");
+                else if (c is Image && ((Image)c).color != Color.white && ((Image)c).color.a > 0) sb.Append(" [#" + ColorUtility.ToHtmlStringRGB(((Image)c).color) + "]");
                 if (c is MonoBehaviour && c.GetType().Assembly != typeof(MonoBehaviour).Assembly && !IsMarker(c.GetType())) sb.Append(" <" + c.GetType().Name + ">");
             }
+            if (sb.ToString().Contains(" <") && OnBoard(go))
+            {
+                Vector2 p = Pointer.ScreenOf(go);
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " @{0:0},{1:0}", p.x, p.y));
+            }
             return sb.ToString();
+        }
+
+        // a game board's object, drawn by the main camera (on its canvas, or a sprite or collider in the world): where
+        // it is on the screen counts, as the pieces and cells that the player drags
+        static bool OnBoard(GameObject go)
+        {
+            Canvas canvas = go.GetComponentInParent<Canvas>();
+            if (canvas != null) return canvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.worldCamera != null && canvas.worldCamera == Camera.main;
+            return go.GetComponent<Renderer>() != null || go.GetComponent<Collider2D>() != null;
         }
 
         // a component class with no members of its own only marks its object

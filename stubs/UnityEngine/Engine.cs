@@ -162,6 +162,18 @@ namespace UnityEngine.StandIn
                 }
         }
 
+        /// <summary>Builds a prefab asset: its content first, then the placeholders' fill (assets have no lifecycle).</summary>
+        internal static void BuildPrefab(Action build)
+        {
+            bool outer = loading;
+            loading = true;
+            try { build(); }
+            finally { loading = outer; }
+            if (outer) return;
+            foreach (MonoBehaviour mb in pendingFill.ToArray()) if (!mb.destroyed) Placeholders.FillFields(mb);
+            pendingFill.Clear();
+        }
+
         internal static void FillPlaceholder(MonoBehaviour mb)
         {
             if (loading) pendingFill.Add(mb);

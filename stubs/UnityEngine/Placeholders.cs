@@ -27,11 +27,22 @@ namespace UnityEngine.StandIn
             return new GameObject(name, true) { placeholder = placeholder };
         }
 
-        internal static GameObject Prefab(string name)
+        /// <summary>Prefab content by Resources path, from the host: what a placeholder prefab holds beyond its placeholders
+        /// (children whose buttons the prefab wires to its script, serialized values).</summary>
+        public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>();
+
+        internal static GameObject Prefab(string path)
         {
-            GameObject go = Asset(name);
-            Type t = BehaviourType(name) ?? BehaviourType(name + "View");
-            if (t != null) go.AddComponent(t);
+            GameObject go = null;
+            Engine.BuildPrefab(() =>
+            {
+                string name = System.IO.Path.GetFileName(path);
+                go = Asset(name);
+                Type t = BehaviourType(name) ?? BehaviourType(name + "View");
+                if (t != null) go.AddComponent(t);
+                Action<GameObject> content;
+                if (Prefabs.TryGetValue(path, out content)) content(go);
+            });
             return go;
         }
 

@@ -90,7 +90,7 @@ namespace UnityEngine
                 art.name = name;
                 return art;
             }
-            GameObject prefab = Placeholders.Prefab(name);
+            GameObject prefab = Placeholders.Prefab(path);
             if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
             return prefab;
         }

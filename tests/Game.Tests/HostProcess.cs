@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Game.Tests
@@ -10,24 +11,8 @@ namespace Game.Tests
     {
         public static string Run(string dataFolder, params string[] commands)
         {
-            var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                WorkingDirectory = dataFolder,
-            };
-            start.Environment["HAWK_DATA_PATH"] = dataFolder;
-            using (Process p = Process.Start(start))
-            {
-                var error = p.StandardError.ReadToEndAsync();
-                foreach (string c in commands) p.StandardInput.WriteLine(c);
-                p.StandardInput.WriteLine("quit");
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(120000), "the program did not quit");
-                Assert.True(p.ExitCode == 0, "exit " + p.ExitCode + ": " + error.Result);
-                return output;
-            }
+            using (var session = new HostSession(dataFolder))
+                return session.Do(commands);
         }
 
         public static string NewFolder()
@@ -35,6 +20,54 @@ namespace Game.Tests
             string folder = Path.Combine(Path.GetTempPath(), "hawk-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+    }
+
+    /// <summary>A running program that takes commands a few at a time, for a user who looks at the screen before the
+    /// next move.</summary>
+    public sealed class HostSession : IDisposable
+    {
+        // a command the program does not know: its answer marks the end of what the commands before it printed
+        const string Mark = "end-of-commands";
+        readonly Process process;
+        readonly StringBuilder errors = new StringBuilder();
+
+        public HostSession(string dataFolder, string scene = null)
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"" + (scene == null ? "" : " --scene " + scene))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = dataFolder,
+            };
+            start.Environment["HAWK_DATA_PATH"] = dataFolder;
+            process = Process.Start(start);
+            process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+            process.BeginErrorReadLine();
+        }
+
+        public string Errors { get { lock (errors) return errors.ToString(); } }
+
+        /// <summary>Runs the commands; returns what they printed.</summary>
+        public string Do(params string[] commands)
+        {
+            foreach (string c in commands) process.StandardInput.WriteLine(c);
+            process.StandardInput.WriteLine(Mark);
+            var output = new StringBuilder();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("unknown command: " + Mark))
+                output.AppendLine(line);
+            Assert.True(line != null, "the program ended: " + Errors);
+            return output.ToString();
+        }
+
+        public void Dispose()
+        {
+            process.StandardInput.WriteLine("quit");
+            Assert.True(process.WaitForExit(120000), "the program did not quit");
+            Assert.True(process.ExitCode == 0, "exit " + process.ExitCode + ": " + Errors);
+            process.Dispose();
         }
     }
 }

@@ -228,7 +228,7 @@ public class BlocksLevelSelector : MonoBehaviour
             levels.Insert(newIndex, newLevel);
         }else if (oriIndex < newIndex)
         {
-            levels.Insert(newIndex, levels[oriIndex]);
+            levels.Insert(newIndex + 1, levels[oriIndex]);
             levels.RemoveAt(oriIndex);
         }
         ScrollList.RefillCells();

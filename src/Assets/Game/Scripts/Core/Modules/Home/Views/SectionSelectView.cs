@@ -125,9 +125,9 @@ public class SectionSelectView : AnimateView
         for (int i = 0; i < sections.Count; i++)
         {
             var section = sections[i];
-            if (i < mCaches.Count)
+            if (i < caches.Count)
             {
-                var item = mCaches[i];
+                var item = caches[i];
                 if (IsTempGameUnlock)
                 {
                     item.transform.Find("mask").gameObject.SetActive(false);
@@ -173,7 +173,7 @@ public class SectionSelectView : AnimateView
             p2.Play();
             AudioManager.PlayOneShot(eAudioId.firework);
             yield return new WaitForSeconds(0.3f);
-            var star = mCaches.Find(s => s.name == mContext.newAchSectionId.ToString());
+            var star = caches.Find(s => s.name == mContext.newAchSectionId.ToString());
             if (star != null)
             {
                 var anim = star.transform.Find("imgBadge").GetComponent<Animator>();
@@ -212,7 +212,6 @@ public class SectionSelectView : AnimateView
             else
             {
                 LevelManager.playGame(LevelManager.gameType, LevelManager.currentSection, levelNumber);
-                Singleton<ContextManager>.Instance.Push(new GameContext(LevelManager.getCurrentSection().Name, LevelManager.currentLevel + 1));
             }
         }));
     }

@@ -1,0 +1,95 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>What the screens' prefabs hold beyond their placeholders: the children whose buttons the prefab wires to
+    /// its view's methods, and serialized values the code needs.</summary>
+    public static partial class SceneTable
+    {
+        static void RegisterViews()
+        {
+            Placeholders.Prefabs["View/GameView"] = GameViewPrefab;
+            Placeholders.Prefabs["View/LevelSettleMentView"] = LevelSettlementPrefab;
+            Placeholders.Prefabs["View/SectionSelectView"] = root => Wire(root, "btnBack", root.GetComponent<SectionSelectView>().OnBackClicked);
+            Placeholders.Prefabs["View/LevelSelectView"] = LevelSelectPrefab;
+            Placeholders.Prefabs["View/Dialogs/PauseView"] = PausePrefab;
+            Placeholders.Prefabs["View/Dialogs/UnLockSectionView"] = UnLockSectionPrefab;
+            Placeholders.Prefabs["View/Dialogs/UnLockNewGameView"] = UnLockNewGamePrefab;
+        }
+
+        /// <summary>A child button wired to a method of the view, as the prefab wires it.</summary>
+        static Button Wire(GameObject root, string path, System.Action onClick)
+        {
+            GameObject go = root.transform.Find(path)?.gameObject ?? Node(path, root.transform);
+            if (go.GetComponent<Image>() == null) go.AddComponent<Image>();
+            var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+            button.onClick.AddListener(() => onClick());
+            return button;
+        }
+
+        static void GameViewPrefab(GameObject root)
+        {
+            // the play buttons, hidden in a guide level
+            Transform buttons = Node("buttons", root.transform).transform;
+            foreach (string name in new[] { "btnPause", "btnReset", "btnUndo", "btnHint", "btnVideo" }) Placeholders.Create(name, buttons);
+            GameObject honor = Node("honorButton", root.transform);
+            var button = honor.AddComponent<HonorButton>();
+            button.isGameView = true;
+            button.honorBtn = Node("honorBtn", honor.transform);
+            button.honor = Add<Image>("honor", button.honorBtn.transform);
+            button.lightBg = Add<Image>("lightBg", honor.transform);
+            button.knifeLight = Add<Image>("knifeLight", honor.transform);
+            button.honorChangeParticle = Node("honorChangeParticle", honor.transform);
+            button.honorChangedAnimator = honor.AddComponent<Animator>();
+            button.honorIcons = HonorManager.getHonorLevels().Select(level => Resources.Load<Sprite>("honor-" + level)).ToArray();
+        }
+
+        static void LevelSettlementPrefab(GameObject root)
+        {
+            var view = root.GetComponent<LevelSettlementView>();
+            Wire(root, "btnNext", view.OnBtnNextClicked);
+            Wire(root, "btnHome", view.OnBtnHomeClicked);
+            Wire(root, "btnShare", view.OnBtnShareClicked);
+        }
+
+        static void LevelSelectPrefab(GameObject root)
+        {
+            var view = root.GetComponent<LevelSelectView>();
+            var group = Add<GridLayoutGroup>("group", root.transform);
+            group.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            group.constraintCount = 5;
+            Wire(root, "btnBack", view.OnBackClicked);
+        }
+
+        static void PausePrefab(GameObject root)
+        {
+            var view = root.GetComponent<PauseView>();
+            Wire(root, "btnResume", view.OnBtnResumeClicked);
+            Wire(root, "btnHome", view.OnBtnHome);
+            Wire(root, "btnLevelSelect", view.OnBtnLevelSelectClicked);
+            Wire(root, "btnSectionSelect", view.OnSectionSelect);
+            Wire(root, "btnAskFriends", view.OnAskFriends);
+            Wire(root, "btnClose", view.OnBtnCloseClicked);
+            Add<Toggle>("soundToggle", root.transform).onValueChanged.AddListener(view.OnToggleSoundValueChanged);
+        }
+
+        static void UnLockSectionPrefab(GameObject root)
+        {
+            var view = root.GetComponent<UnLockSectionView>();
+            Wire(root, "unlockObject", view.OnBtnUnlockSectionClicked);
+            Wire(root, "btnVideo", view.OnBtnWatchVideoClicked);
+            Wire(root, "btnEnter", view.OnBtnEnterClicked);
+            Wire(root, "btnClose", view.OnBtnCloseClicked);
+        }
+
+        static void UnLockNewGamePrefab(GameObject root)
+        {
+            var view = root.GetComponent<UnLockNewGameView>();
+            Wire(root, "btnPlay", view.OnBtnPlayGameClicked);
+            Wire(root, "btnClose", view.OnBtnCloseClicked);
+        }
+    }
+}
