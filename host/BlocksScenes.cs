@@ -145,7 +145,7 @@ namespace Host
             {
                 var item = go.AddComponent<BlocksLevelModifyCellStatusItem>();
                 item.image = go.AddComponent<Image>();
-                go.AddComponent<Button>().onClick.AddListener(() => item.onClicked());
+                go.AddComponent<Button>().onClick.AddListener(item.onClicked);
             });
             modify.colorPrefab = Prefab("color", go =>
             {

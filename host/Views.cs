@@ -20,13 +20,14 @@ namespace Host
             Placeholders.Prefabs["View/Dialogs/UnLockNewGameView"] = UnLockNewGamePrefab;
         }
 
-        /// <summary>A child button wired to a method of the view, as the prefab wires it.</summary>
-        static Button Wire(GameObject root, string path, System.Action onClick)
+        /// <summary>A child button wired to a method of the view, as the prefab wires it (Instantiate points the copy's
+        /// button at the copy's view).</summary>
+        static Button Wire(GameObject root, string path, UnityEngine.Events.UnityAction onClick)
         {
             GameObject go = root.transform.Find(path)?.gameObject ?? Node(path, root.transform);
             if (go.GetComponent<Image>() == null) go.AddComponent<Image>();
             var button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
-            button.onClick.AddListener(() => onClick());
+            button.onClick.AddListener(onClick);
             return button;
         }
 

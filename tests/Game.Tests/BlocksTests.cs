@@ -116,5 +116,116 @@ namespace Game.Tests
             string again = HostProcess.Run(folder, "wait 6", "screen");
             Assert.Contains("txtLevelProgress \"2/10\"", again.Substring(again.IndexOf("BLOCKS [button]")));
         }
+
+        /// <summary>A new player's run past the guide level, into the second level.</summary>
+        static HostSession PastTheGuide(string folder)
+        {
+            var s = new HostSession(folder);
+            string screen = s.Do("wait 6", "tap " + Home + "group/BLOCKS", "wait 2", "screen");
+            foreach (BlocksPieceData piece in Solution(1, 0).OrderBy(p => screen.IndexOf("Piece" + p.getPieceIndex() + " <"))) s.Do(Place(screen, piece));
+            s.Do("wait 2", "tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext", "wait 2");
+            return s;
+        }
+
+        [Fact]
+        public void HintPlacesAPieceForItsPriceResetKeepsItAndPauseLeadsOut()
+        {
+            const string Game = "HawkMain/CanvasRoot/GameView/";
+            using (HostSession s = PastTheGuide(HostProcess.NewFolder()))
+            {
+                string screen = s.Do("screen");
+                List<BlocksPieceData> pieces = Solution(1, 1);
+                string hinted = s.Do("tap " + Game + "buttons/btnHint", "wait 1", "screen");
+                Assert.Contains("txtGold \"220\"", hinted);
+                BlocksPieceData first = Assert.Single(pieces, p => Placed(hinted, p));
+
+                BlocksPieceData second = pieces.First(p => p != first);
+                s.Do(Place(screen, second));
+                Assert.True(Placed(s.Do("screen"), second));
+                string reset = s.Do("tap " + Game + "buttons/btnReset", "wait 1", "screen");
+                Assert.True(Placed(reset, first));
+                Assert.False(Placed(reset, second));
+
+                string pause = s.Do("tap " + Game + "buttons/btnPause", "wait 1", "screen");
+                Assert.Contains("txtSound \"Sound On\"", pause);
+                pause = s.Do("tap HawkMain/CanvasRoot/PauseView/soundToggle", "screen");
+                Assert.Contains("txtSound \"Sound Off\"", pause);
+                Assert.DoesNotContain("PauseView", s.Do("tap HawkMain/CanvasRoot/PauseView/btnResume", "wait 1", "screen"));
+
+                string levels = s.Do("tap " + Game + "buttons/btnPause", "wait 1", "tap HawkMain/CanvasRoot/PauseView/btnLevelSelect", "wait 2", "screen");
+                Assert.Contains("title \"Novice 1\"", levels);
+                Assert.Contains("2 [button]\n", levels);
+                Assert.Contains("3 [button, disabled]", levels);
+                Assert.Contains("txtLevel \"Novice 1 - 2\"", s.Do("tap HawkMain/CanvasRoot/LevelSelectView/group/2", "wait 2", "screen"));
+
+                string sections = s.Do("tap " + Game + "buttons/btnPause", "wait 1", "tap HawkMain/CanvasRoot/PauseView/btnSectionSelect", "wait 2", "screen");
+                Assert.Contains("progress \"1/5\"", sections);
+                Assert.Contains("title \"Blocks\"", sections);
+            }
+        }
+
+        [Fact]
+        public void TheLastLevelOfASectionLeadsToTheNextAndExperienceRaisesThePlayerLevel()
+        {
+            const string Next = "tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext";
+            using (HostSession s = PastTheGuide(HostProcess.NewFolder()))
+            {
+                var settlements = new List<string>();
+                for (int level = 1; level < 5; level++)
+                {
+                    settlements.Add(Solve(s, 1, level));
+                    s.Do(Next, "wait 2");
+                }
+                string screen = s.Do("screen");
+                Assert.Contains("txtLevel \"Regular 1 - 1\"", screen);
+                // the third level done takes the player to level 1 (30 xp) with its reward; the others give experience only
+                Assert.Contains("txtCoin \"+20\"", settlements[1]);
+                Assert.Contains("txtCoin \"+0\"", settlements[2]);
+
+                for (int level = 0; level < 2; level++)
+                {
+                    settlements.Add(Solve(s, 2, level));
+                    if (level == 0) s.Do(Next, "wait 2");
+                }
+                Assert.Contains("txtExp \"+15 xp\"", settlements[5]);
+                string home = s.Do("tap HawkMain/CanvasRoot/LevelSettleMentView/btnHome", "wait 3", "screen");
+                Assert.Contains("txtLevel \"LV.2\"", home);
+                Assert.Contains("UnLockNewGameView", home);
+                Assert.Contains("txtGameName \"Number Link\"", home.Substring(home.IndexOf("UnLockNewGameView")));
+            }
+        }
+
+        [Fact]
+        public void ALockedSectionOpensWithCoinsOrForATrialAfterAVideo()
+        {
+            const string Sections = "HawkMain/CanvasRoot/SectionSelectView/group/";
+            const string Unlock = "HawkMain/CanvasRoot/UnLockSectionView/";
+            foreach (bool pay in new[] { true, false })
+                using (HostSession s = PastTheGuide(HostProcess.NewFolder()))
+                {
+                    string screen = s.Do("tap HawkMain/CanvasRoot/GameView/btnHome", "wait 2", "tap " + Home + "group/BLOCKS", "wait 2", "screen");
+                    Assert.Contains("lock\n", screen.Substring(screen.IndexOf("name \"Regular 1\"")));
+                    screen = s.Do("tap " + Sections + "2", "wait 1", "screen");
+                    Assert.Contains("txtUnlockCoin \"100\"", screen);
+                    Assert.Contains("txtGameName \"Regular 1\"", screen);
+                    if (pay)
+                    {
+                        screen = s.Do("tap " + Unlock + "unlockObject", "wait 2", "screen");
+                        Assert.DoesNotContain("UnLockSectionView", screen);
+                        Assert.Contains("txtCoin \"150\"", s.Do("tap HawkMain/CanvasRoot/SectionSelectView/btnBack", "wait 2", "screen"));
+                        Assert.DoesNotContain("lock\n", screen.Substring(screen.IndexOf("name \"Regular 1\"")));
+                        Assert.Contains("txtLevel \"Regular 1 - 1\"", s.Do("tap " + Home + "group/BLOCKS", "wait 2", "tap " + Sections + "2", "wait 2", "screen"));
+                    }
+                    else
+                    {
+                        screen = s.Do("tap " + Unlock + "btnVideo", "wait 2", "screen");
+                        Assert.Contains("[ads] rewarded video TrySection watched to the end", screen);
+                        Assert.Contains("title \"Regular 1\"", screen);
+                        // a trial plays the first levels; from the fourth on the section has to be unlocked
+                        Assert.Contains("3 [button, disabled]\n          Text \"3\"\n        4 [button]\n          Text \"4\"\n          lock", screen);
+                        Assert.Contains("txtUnlockCoin \"100\"", s.Do("tap HawkMain/CanvasRoot/LevelSelectView/group/4", "wait 1", "screen"));
+                    }
+                }
+        }
     }
 }

@@ -13,7 +13,8 @@ namespace Hawk
         protected const string EXIT_STATE = "OnExit";
 
         protected Animator _animator;
-        protected BaseContext context;
+        // the context that ContextManager hands the view before OnEnter
+        protected BaseContext context { get { return arq; } set { arq = value; } }
 
         protected virtual void Awake()
         {
