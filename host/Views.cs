@@ -11,6 +11,7 @@ namespace Host
     {
         static void RegisterViews()
         {
+            Placeholders.Prefabs["View/HomeView"] = HomePrefab;
             Placeholders.Prefabs["View/GameView"] = GameViewPrefab;
             Placeholders.Prefabs["View/LevelSettleMentView"] = LevelSettlementPrefab;
             Placeholders.Prefabs["View/SectionSelectView"] = root => Wire(root, "btnBack", root.GetComponent<SectionSelectView>().OnBackClicked);
@@ -36,9 +37,29 @@ namespace Host
             // the play buttons, hidden in a guide level
             Transform buttons = Node("buttons", root.transform).transform;
             foreach (string name in new[] { "btnPause", "btnReset", "btnUndo", "btnHint", "btnVideo" }) Placeholders.Create(name, buttons);
+            HonorButtonNode(root, true);
+            MissionButtonNode(root);
+        }
+
+        /// <summary>The home screen's buttons beside the game list, and its honor and mission buttons.</summary>
+        static void HomePrefab(GameObject root)
+        {
+            var view = root.GetComponent<HomeView>();
+            Wire(root, "btnSetting", view.OnBtnSettingClicked);
+            Wire(root, "btnEmail", view.OnBtnEmailClicked);
+            Wire(root, "giftPanel", view.OnBtnTimeRewardClicked);
+            Wire(root, "btnPlayerExp", view.OnBtnPlayerExpClicked);
+            Wire(root, "btnGold", view.OnBtnGoldClicked);
+            HonorButtonNode(root, false);
+            MissionButtonNode(root);
+        }
+
+        /// <summary>The honor button: the rank icon of each honor level, its light and rank-change animation.</summary>
+        static void HonorButtonNode(GameObject root, bool inGame)
+        {
             GameObject honor = Node("honorButton", root.transform);
             var button = honor.AddComponent<HonorButton>();
-            button.isGameView = true;
+            button.isGameView = inGame;
             button.honorBtn = Node("honorBtn", honor.transform);
             button.honor = Add<Image>("honor", button.honorBtn.transform);
             button.lightBg = Add<Image>("lightBg", honor.transform);
@@ -46,6 +67,19 @@ namespace Host
             button.honorChangeParticle = Node("honorChangeParticle", honor.transform);
             button.honorChangedAnimator = honor.AddComponent<Animator>();
             button.honorIcons = HonorManager.getHonorLevels().Select(level => Resources.Load<Sprite>("honor-" + level)).ToArray();
+            Wire(honor, "honorBtn", button.onHonorClicked);
+        }
+
+        /// <summary>The mission button, with its light and coin that show a reward to collect.</summary>
+        static void MissionButtonNode(GameObject root)
+        {
+            GameObject mission = Node("btnMission", root.transform);
+            var button = mission.AddComponent<MissionButton>();
+            button.missionBtn = Node("missionBtn", mission.transform);
+            button.lightBg = Add<Image>("lightBg", mission.transform);
+            button.knifeLight = Add<Image>("knifeLight", mission.transform);
+            button.coin = Add<Image>("coin", mission.transform);
+            Wire(mission, "missionBtn", button.onMissionClicked);
         }
 
         static void LevelSettlementPrefab(GameObject root)
