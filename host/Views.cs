@@ -37,6 +37,7 @@ namespace Host
             // the play buttons, hidden in a guide level
             Transform buttons = Node("buttons", root.transform).transform;
             foreach (string name in new[] { "btnPause", "btnReset", "btnUndo", "btnHint", "btnVideo" }) Placeholders.Create(name, buttons);
+            foreach (string name in new[] { "btnHome", "btnSkip", "btnShop", "btnHonor" }) Placeholders.Create(name, root.transform);
             HonorButtonNode(root, true);
             MissionButtonNode(root);
         }
