@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    /// <summary>The typed commands: wait, tap, drag, type, screen, quit. Paths name active objects from a root,
+    /// <summary>The typed commands: wait, tap, drag, type, focus, screen, quit. Paths name active objects from a root,
     /// e.g. Canvas/Grid/cell(Clone)[3], where [n] picks the n-th active child of that name.</summary>
     public class Shell
     {
@@ -51,7 +51,12 @@ namespace Host
                 case "tap": return Tap(rest);
                 case "drag": return Drag(rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
                 case "type": return Type(rest);
-                default: return "unknown command: " + words[0] + " (wait, tap, drag, type, screen, quit)";
+                case "focus":
+                    if (rest != "on" && rest != "off") return "focus: give on or off";
+                    Engine.SetFocus(rest == "on");
+                    Engine.Step(1);
+                    return "";
+                default: return "unknown command: " + words[0] + " (wait, tap, drag, type, focus, screen, quit)";
             }
         }
 

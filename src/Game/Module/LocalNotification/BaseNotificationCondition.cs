@@ -149,7 +149,7 @@ public class NoCoinsNotification : BaseNotificationCondition
 }
 
 /// <summary>
-/// 上次进入的关卡没有通过
+/// 上次进入的关卡没有通过 (通关后记下的是还没进入的下一关)
 /// </summary>
 public class GiveUpGameNotification : BaseNotificationCondition
 {
@@ -163,7 +163,8 @@ public class GiveUpGameNotification : BaseNotificationCondition
         GameType game = GameData.GetLastPlayGame();
         int sectionId = GameData.GetLastPlaySection(game);
         int level = GameData.GetLastPlayLevel(game);
-        return game != GameType.UNKNOW && sectionId >= 0 && level >= GameData.GetCompletedSectionCount(game, sectionId);
+        return game != GameType.UNKNOW && sectionId >= 0 && level >= GameData.GetCompletedSectionCount(game, sectionId)
+            && !GameData.GetGameEnterLevelData().IsFirstEnterLevel(game, sectionId, level);
     }
 }
 
