@@ -30,6 +30,11 @@ public class MissionItemDailyLevelComplete : MissionItemDailyBase
             claim.gameObject.SetActive(true);
             goNow.gameObject.SetActive(false);
         }
+        else if (TaskDataDailyLevelComplete.getStatus() == enTaskStatus.FINISHED)
+        {
+            panelAction.SetActive(false);
+            panelFinish.SetActive(true);
+        }
         else
         {
             claim.gameObject.SetActive(false);

@@ -50,9 +50,7 @@ public class MissionVideoButton : MonoBehaviour
             return;
         }
 
-        AdsManager.CreateAd(AdPosition.MissonReward);
-
-        OnRewardVideoClose(videoFrom);
+        AdsManager.CreateAd(AdPosition.MissonReward, (bool succ) => OnRewardVideoClose(videoFrom));
     }
 
     private void OnRewardVideoClose(string from)
