@@ -22,6 +22,7 @@ namespace Host
             RegisterBlocks();
             RegisterViews();
             RegisterShareViews();
+            RegisterMissions();
         }
 
         // ---------- helpers ----------
