@@ -29,7 +29,6 @@ public class GamePlayTimeLogic : BaseMonoSingleton<GamePlayTimeLogic>, IDiaplayD
     public void DoRateUs()
     {
         GameData.IsRateus = true;
-        PbAnalytics.LogAppEvent(enFirebase.setting_rateus);
         Application.OpenURL(LocalGlobalSetting.RATEUS_URL);
     }
 }

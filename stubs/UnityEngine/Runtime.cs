@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's runtime services: Time (frame time of the stand-in's loop), Debug (to standard error),
-// Application (persistentDataPath from the HAWK_DATA_PATH setting), Screen (1080x1920) and PlayerPrefs (kept in a file).
+// Application (persistentDataPath from the HAWK_DATA_PATH setting; OpenURL prints the page or mail it was given), Screen (1080x1920)
+// and PlayerPrefs (kept in a file).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -120,7 +121,16 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int targetFrameRate { get; set; } = 60;
         public static bool runInBackground { get; set; }
-        public static void OpenURL(string url) { Console.WriteLine("[open url] " + url); }
+        /// <summary>A web or store page opens in the browser; a mailto link opens the mail app with its address, subject and body.</summary>
+        public static void OpenURL(string url)
+        {
+            if (!url.StartsWith("mailto:")) { Console.WriteLine("[open url] " + url); return; }
+            string[] parts = url.Substring(7).Split('?');
+            string line = "[mail] to: " + Uri.UnescapeDataString(parts[0]);
+            foreach (string field in parts.Length > 1 ? parts[1].Split('&') : new string[0])
+                line += " | " + field.Substring(0, field.IndexOf('=')) + ": " + Uri.UnescapeDataString(field.Substring(field.IndexOf('=') + 1)).Replace("\n", "\\n");
+            Console.WriteLine(line);
+        }
         public static void Quit() { Console.WriteLine("[quit]"); }
     }
 

@@ -43,8 +43,8 @@ public class LanguageSettingView : BaseView
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = Vector3.zero;
             go.SetActive(true);
-            toggle.onValueChanged.AddListener(OnLanguageToggleChanged);
             toggle.isOn = MonoSingleton<LanguagesManager>.Instance.GetLanguageType() == config.enLanguage;
+            toggle.onValueChanged.AddListener(OnLanguageToggleChanged);
         }
     }
 
