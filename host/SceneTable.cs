@@ -23,6 +23,7 @@ namespace Host
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
+            RegisterSettings();
         }
 
         // ---------- helpers ----------
