@@ -21,6 +21,7 @@ namespace Host
             Engine.Scenes["SudokuGen"] = SudokuGenScene;
             RegisterBlocks();
             RegisterViews();
+            RegisterHonorSlot();
         }
 
         // ---------- helpers ----------

@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         /// <summary>A new player's run past the guide level, into the second level.</summary>
-        static HostSession PastTheGuide(string folder)
+        internal static HostSession PastTheGuide(string folder)
         {
             var s = new HostSession(folder);
             string screen = s.Do("wait 6", "tap " + Home + "group/BLOCKS", "wait 2", "screen");

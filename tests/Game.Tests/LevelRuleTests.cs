@@ -9,7 +9,7 @@ namespace Game.Tests
     public class LevelRuleTests
     {
         /// <summary>A new player with the built-in games and settings, as the start leaves them.</summary>
-        static void NewPlayer()
+        internal static void NewPlayer()
         {
             typeof(GameData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Singleton<GlobalGameController>.Instance.Initialize(Resources.Load<GlobalGameConfig>("GlobalGameConfig"));
@@ -22,7 +22,7 @@ namespace Game.Tests
             LevelManager.currentSection = 1;
         }
 
-        static void Complete(int level)
+        internal static void Complete(int level)
         {
             LevelManager.currentLevel = level;
             LevelManager.levelComplete();

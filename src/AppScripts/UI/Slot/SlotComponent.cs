@@ -18,7 +18,8 @@ public class SlotComponent : MonoBehaviour
     [SerializeField]
     private float overTime = 1f;
 
-    private bool useAudio = true;
+    /// <summary>转动时循环的滑动音效</summary>
+    private AudioSource slideAudio;
     private bool spinning;
     private int targetIndex;
     private Action<int> onStopped;
@@ -29,19 +30,15 @@ public class SlotComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// 开始转动; autoOver 为 true 时随即开始停下, 否则等 BeginOver
+    /// 开始转动; autoOver 为 true 时随即开始停下, 否则等 BeginOver; useAudio 时转动中循环播放滑动音效
     /// </summary>
     public void AutoScroll(int targetIndex, Action<int> onStopped, bool autoOver, bool useAudio)
     {
         this.targetIndex = targetIndex;
         this.onStopped = onStopped;
-        this.useAudio = useAudio;
         spinning = true;
         scrollView.BeginSpin(true);
-        if (useAudio)
-        {
-            AudioManager.PlayOneShot(eAudioId.audio_Slide);
-        }
+        SetUseAudio(useAudio);
         if (autoOver)
         {
             BeginOver();
@@ -58,7 +55,15 @@ public class SlotComponent : MonoBehaviour
 
     public void SetUseAudio(bool useAudio)
     {
-        this.useAudio = useAudio;
+        if (useAudio && spinning && slideAudio == null)
+        {
+            slideAudio = AudioManager.PlayLoop(eAudioId.audio_Slide);
+        }
+        else if (!useAudio && slideAudio != null)
+        {
+            AudioManager.Stop(slideAudio);
+            slideAudio = null;
+        }
     }
 
     private IEnumerator Over()
@@ -68,6 +73,7 @@ public class SlotComponent : MonoBehaviour
         scrollPositionController.ScrollTo(targetIndex, overTime);
         yield return new WaitForSeconds(overTime);
         spinning = false;
+        SetUseAudio(false);
         if (onStopped != null)
         {
             onStopped(targetIndex);

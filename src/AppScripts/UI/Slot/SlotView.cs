@@ -239,7 +239,7 @@ public class SlotView : AnimateView
         sequenceTemp.AppendInterval(delay);
         sequenceTemp.Append(panel.transform.DOScale(new Vector3(0, 0, 0), 4 * levelUpEffectDelay));
         sequenceTemp.OnComplete(() => {
-            panelNewPlayer.SetActive(false );
+            panel.SetActive(false );
             onFinish();
         });
 
@@ -395,7 +395,7 @@ public class SlotView : AnimateView
         {
             slotContext.secondTime = true;
             mask.gameObject.SetActive(true);
-            if (!slotContext.secondTime)
+            if (!succ)
             {
                 UIPopSelf(UIType.SlotView);
             }

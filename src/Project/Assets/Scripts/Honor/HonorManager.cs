@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// 荣誉(称号): 按玩家等级划分档位, 并估算超过的玩家比例
+/// 荣誉(称号): 按所有游戏已完成的关卡数划分档位, 并估算超过的玩家比例
 /// </summary>
 public static class HonorManager
 {
@@ -10,7 +10,7 @@ public static class HonorManager
     private static int passedPlayers;
 
     /// <summary>
-    /// 每个荣誉档位所需的玩家等级
+    /// 每个荣誉档位所需完成的关卡数
     /// </summary>
     public static List<int> getHonorLevels()
     {
@@ -22,11 +22,11 @@ public static class HonorManager
     /// </summary>
     public static int getCurrentHonor()
     {
-        int level = GameData.GetPlayerData().Level;
+        int completedLevels = GameData.GelAllCompletedLevels();
         int honor = 0;
         for (int i = 0; i < honorLevels.Count; i++)
         {
-            if (level >= honorLevels[i])
+            if (completedLevels >= honorLevels[i])
             {
                 honor = i;
             }
