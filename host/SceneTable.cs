@@ -24,6 +24,7 @@ namespace Host
             RegisterShareViews();
             RegisterMissions();
             RegisterSettings();
+            RegisterHonorSlot();
         }
 
         // ---------- helpers ----------
