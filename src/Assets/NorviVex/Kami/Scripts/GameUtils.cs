@@ -32,14 +32,6 @@ namespace Kami
             return new Point(x, y);
         }
 
-        /// <summary>
-        /// 2点坐标得出角度, 同全局 GameUtils.CalculateDegree
-        /// </summary>
-        public static float CalculateDegree(Vector2 start, Vector2 end)
-        {
-            return global::GameUtils.CalculateDegree(start, end);
-        }
-
         public static Dictionary<Color, int> GenerateColorDict(KamiConfigs kamiConfig)
         {
             Dictionary<Color, int> dic = new Dictionary<Color, int>();

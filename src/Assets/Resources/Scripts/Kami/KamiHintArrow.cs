@@ -19,7 +19,7 @@ namespace Kami
 
         public void SetPositions(Vector3 startPosition, Vector3 endPosition, float widthLimit)
         {
-            float angle = GameUtils.CalculateDegree(startPosition, endPosition);
+            float angle = global::GameUtils.CalculateDegree(startPosition, endPosition);
             transform.localEulerAngles = new Vector3(0, 0, angle);
             transform.position = startPosition;
 
