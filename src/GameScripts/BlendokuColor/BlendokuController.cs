@@ -276,7 +276,7 @@ public class BlendokuController : MonoBehaviour
             string filledColor = string.Empty;
             if (currentLevelData.getType() == Blendoku.GameType.GAME_TYPE_CHAOS)
             {
-                if (item.defaultShow)
+                if (item.defaultShow || TipItemIndex.Contains(item.index + string.Empty))
                 {
                     item.filledColor = item.color;
                 }
@@ -284,7 +284,7 @@ public class BlendokuController : MonoBehaviour
                 {
                     for (int index = stepFilledIndex; index < randIndexs.Length; index++)
                     {
-                        if (answerList[randIndexs[stepFilledIndex]].defaultShow)
+                        if (answerList[randIndexs[stepFilledIndex]].defaultShow || TipItemIndex.Contains(answerList[randIndexs[stepFilledIndex]].index + string.Empty))
                         {
                             stepFilledIndex++;
                         }
