@@ -21,6 +21,7 @@ namespace Host
             Engine.Scenes["SudokuGen"] = SudokuGenScene;
             RegisterBlocks();
             RegisterKami();
+            RegisterBlendoku();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
