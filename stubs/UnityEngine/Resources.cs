@@ -71,9 +71,12 @@ namespace UnityEngine
             {
                 string f = FindFile(path, ".json");
                 if (f == null) return null;
-                var so = ScriptableObject.CreateInstance(type);
+                // as Unity loads an asset: its serialized values first, then Awake and OnEnable
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = name;
                 JsonUtility.FromJsonOverwrite(File.ReadAllText(f), so);
+                Engine.CallMessage(so, "Awake", null);
+                Engine.CallMessage(so, "OnEnable", null);
                 return so;
             }
             if (type == typeof(TextAsset) || type == typeof(Object))

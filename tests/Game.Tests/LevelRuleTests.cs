@@ -9,7 +9,7 @@ namespace Game.Tests
     public class LevelRuleTests
     {
         /// <summary>A new player with the built-in games and settings, as the start leaves them.</summary>
-        static void NewPlayer()
+        internal static void NewPlayer()
         {
             typeof(GameData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Singleton<GlobalGameController>.Instance.Initialize(Resources.Load<GlobalGameConfig>("GlobalGameConfig"));

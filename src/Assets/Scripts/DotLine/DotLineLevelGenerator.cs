@@ -6,7 +6,7 @@ using Kami;
 namespace DotLine
 {
     /// <summary>
-    /// 鼠标右键的操作, 与编辑器下拉框的顺序一致
+    /// 在编辑器里从一个点拖到另一个点时的操作, 与编辑器下拉框的顺序一致
     /// </summary>
     public enum MouseROption
     {
@@ -15,14 +15,14 @@ namespace DotLine
     }
 
     /// <summary>
-    /// 关卡编辑器的棋盘: 左键与游戏相同(拖线到点上, 拼图模式双击切换), 操作记为提示步骤;
-    /// 右键从一个点拖到另一个点按 optionMode 操作
+    /// 关卡编辑器的棋盘: 按住线拖到点上与游戏相同(拼图模式双击切换), 操作记为提示步骤;
+    /// 从一个点(没有按到线)拖到另一个点, 按 optionMode 操作
     /// </summary>
     public class DotLineLevelGenerator : DotLineBaseLevel
     {
         public MouseROption optionMode;
 
-        //右键按下时所在的点
+        //按下时所在的点, 按到线时为空
         private Point optionStartPoint;
 
         protected override void Update()
@@ -31,20 +31,25 @@ namespace DotLine
             {
                 return;
             }
-            if (Input.GetMouseButtonDown(1))
+            Vector3 position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            if (Input.GetMouseButtonDown(0))
             {
-                Vector3 position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                TouchPointInRect(position, out optionStartPoint);
-            }
-            else if (Input.GetMouseButtonUp(1))
-            {
-                Vector3 position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                Point endPoint;
-                if (optionStartPoint != null && TouchPointInRect(position, out endPoint) && !endPoint.Equals(optionStartPoint))
-                {
-                    DoMouseOption(optionStartPoint, endPoint);
-                }
                 optionStartPoint = null;
+                if (FindTouchedLine(position) == null)
+                {
+                    TouchPointInRect(position, out optionStartPoint);
+                }
+            }
+            else if (Input.GetMouseButtonUp(0) && optionStartPoint != null)
+            {
+                Point startPoint = optionStartPoint;
+                optionStartPoint = null;
+                Point endPoint;
+                if (TouchPointInRect(position, out endPoint) && !endPoint.Equals(startPoint))
+                {
+                    DoMouseOption(startPoint, endPoint);
+                    return;
+                }
             }
             base.Update();
         }

@@ -2,8 +2,8 @@ using DotLine;
 using Hawk;
 
 /// <summary>
-/// 点线游戏的关卡管理. 每种玩法(经典, 镜像, 拼图)第一次打开的关卡记为该玩法的引导关,
-/// 引导关过关前是必须完成的引导
+/// 点线游戏的关卡管理. 每种玩法(经典, 镜像, 拼图)有自己的引导关: 这种玩法还没有过关的引导时, 它的关卡都是引导关;
+/// 第一次过关的那一关记为这种玩法的引导关, 之后只有它是引导关
 /// </summary>
 public class DotLineLevelManager : BaseLevelHelper<DotLineLevel>
 {
@@ -39,31 +39,31 @@ public class DotLineLevelManager : BaseLevelHelper<DotLineLevel>
             return false;
         }
         int mode = (int)GetLevelMode();
-        int levelKey = GetLevelKey();
-        int guideLevel = GameData.GetDotLineGuideLevel(mode);
-        if (guideLevel < 0)
+        if (!GameData.IsDotLineGuideLevelDone(mode))
         {
-            //这种玩法第一次打开的关卡
-            GameData.SetDotLineGuideLevel(mode, levelKey);
             return true;
         }
-        return guideLevel == levelKey;
+        return GameData.GetDotLineGuideLevel(mode) == GetLevelKey();
     }
 
+    /// <summary>
+    /// 当前关卡是还没有完成的引导
+    /// </summary>
     public static bool IsForceGuideLevel()
     {
-        if (IsGuideLevel())
-        {
-            return !GameData.IsDotLineGuideLevelDone((int)GetLevelMode());
-        }
-        return false;
+        return IsGuideLevel() && !GameData.IsDotLineGuideLevelDone((int)GetLevelMode());
     }
 
+    /// <summary>
+    /// 引导过关: 记下这种玩法的引导关
+    /// </summary>
     public static void SetForceGuideLevelDone()
     {
-        if (IsGuideLevel())
+        if (IsForceGuideLevel())
         {
-            GameData.SetDotLineGuideLevelDone((int)GetLevelMode());
+            int mode = (int)GetLevelMode();
+            GameData.SetDotLineGuideLevel(mode, GetLevelKey());
+            GameData.SetDotLineGuideLevelDone(mode);
         }
     }
 
