@@ -22,6 +22,7 @@ namespace Host
             RegisterBlocks();
             RegisterKami();
             RegisterBlendoku();
+            RegisterDotLine();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
