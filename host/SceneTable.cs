@@ -20,6 +20,7 @@ namespace Host
             Engine.Scenes["Home"] = HomeScene;
             Engine.Scenes["SudokuGen"] = SudokuGenScene;
             RegisterBlocks();
+            RegisterFlow();
             RegisterViews();
         }
 

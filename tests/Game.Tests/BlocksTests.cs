@@ -19,10 +19,16 @@ namespace Game.Tests
         /// <summary>The pieces of a built-in level and where each goes, read as the game reads its section file.</summary>
         public static List<BlocksPieceData> Solution(int section, int level)
         {
-            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "blocks_" + section + ".txt"));
-            var blowFish = new BlowFish(Encoding.ASCII.GetBytes(Host.SceneTable.SectionKey)) { IV = Encoding.ASCII.GetBytes(Host.SceneTable.SectionIv) };
-            string json = Encoding.UTF8.GetString(blowFish.Decrypt_CBC(Convert.FromBase64String(text))).Replace("\0", "");
+            string json = SectionText("blocks_" + section + ".txt");
             return BlocksLevelGenerator.generatePieceData(JsonUtility.FromJson<BlocksChapterData>(json).getLevels()[level]);
+        }
+
+        /// <summary>A built-in section file, decrypted as the game reads it.</summary>
+        public static string SectionText(string file)
+        {
+            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", file));
+            var blowFish = new BlowFish(Encoding.ASCII.GetBytes(Host.SceneTable.SectionKey)) { IV = Encoding.ASCII.GetBytes(Host.SceneTable.SectionIv) };
+            return Encoding.UTF8.GetString(blowFish.Decrypt_CBC(Convert.FromBase64String(text))).Replace("\0", "");
         }
 
         static Vector2 At(string screen, string name)

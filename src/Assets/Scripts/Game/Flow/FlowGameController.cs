@@ -471,7 +471,7 @@ public class FlowGameController : MonoBehaviour
 
     private void checkComplete() {
         if (isComplete()) {
-            LevelManager.levelComplete();
+            if (LevelManager.gameType == GameType.FLOW) LevelManager.levelComplete(); //生成器(UIContoller)的棋盘不结算
         }
         else if (isAllColorFilled()) {
             if (!unfillTipShowed) {
