@@ -23,6 +23,7 @@ namespace Host
             RegisterKami();
             RegisterBlendoku();
             RegisterDotLine();
+            RegisterFlow();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();

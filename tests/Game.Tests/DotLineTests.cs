@@ -23,7 +23,7 @@ namespace Game.Tests
 
         static DotLineLevel Level(int section, int level)
         {
-            return JsonUtility.FromJson<BaseLevelList<DotLineLevel>>(BlocksTests.SectionJson("dotline_" + section + ".txt")).list[level];
+            return JsonUtility.FromJson<BaseLevelList<DotLineLevel>>(BlocksTests.SectionText("dotline_" + section + ".txt")).list[level];
         }
 
         /// <summary>The part of the screen under a board's root.</summary>
