@@ -137,11 +137,9 @@ namespace Host
             ButtonNode("cancel", panel.transform, "Cancel", choose.OnCancelClick);
 
             var tool = Node("generator", canvas).AddComponent<BlendokuGeneratorController>();
-            tool.cellDropdown = Add<Dropdown>("cellSize", canvas);
-            tool.cellDropdown.captionText = Label("Label", tool.cellDropdown.transform, "");
+            tool.cellDropdown = DropdownNode("cellSize", canvas);
             tool.typeObject = Node("typeObject", canvas);
-            tool.typeDropdown = Add<Dropdown>("type", tool.typeObject.transform);
-            tool.typeDropdown.captionText = Label("Label", tool.typeDropdown.transform, "");
+            tool.typeDropdown = DropdownNode("type", tool.typeObject.transform);
             tool.typeObject.SetActive(false);
             tool.stepDesc = Label("stepDesc", canvas, "");
             ButtonNode("generate", canvas, "生成", tool.onGeneratorClick);

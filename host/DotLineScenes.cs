@@ -140,15 +140,6 @@ namespace Host
             return component;
         }
 
-        static Dropdown DropdownNode(string name, Transform parent)
-        {
-            GameObject go = Node(name, parent);
-            go.AddComponent<Image>();
-            var dropdown = go.AddComponent<Dropdown>();
-            dropdown.captionText = Label("Label", go.transform, "");
-            return dropdown;
-        }
-
         /// <summary>The DotLine level editor: the mode and option choices, the toast, the buttons over the board.</summary>
         static void DotLineGeneratorScene()
         {

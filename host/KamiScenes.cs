@@ -191,11 +191,8 @@ namespace Host
 
         static Dropdown KamiDropdown(string name, Transform parent, Vector2 position)
         {
-            GameObject go = Node(name, parent);
-            go.transform.localPosition = position;
-            go.AddComponent<Image>();
-            var dropdown = go.AddComponent<Dropdown>();
-            dropdown.captionText = Label("Label", go.transform, "");
+            Dropdown dropdown = DropdownNode(name, parent);
+            dropdown.transform.localPosition = position;
             return dropdown;
         }
 

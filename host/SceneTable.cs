@@ -127,6 +127,15 @@ namespace Host
             return input;
         }
 
+        static Dropdown DropdownNode(string name, Transform parent)
+        {
+            GameObject go = Node(name, parent);
+            go.AddComponent<Image>();
+            var dropdown = go.AddComponent<Dropdown>();
+            dropdown.captionText = Label("Label", go.transform, "");
+            return dropdown;
+        }
+
         // ---------- scenes ----------
 
         /// <summary>The launch scene: the launcher config, the persistent root "HawkMain" (GameLauncher, which keeps it
