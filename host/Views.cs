@@ -34,12 +34,18 @@ namespace Host
 
         static void GameViewPrefab(GameObject root)
         {
-            // the play buttons, hidden in a guide level
+            // the play buttons at the bottom, hidden in a guide level; the level, the coins, the honor and mission
+            // buttons in the top bar: all off the board
             Transform buttons = Node("buttons", root.transform).transform;
+            buttons.localPosition = new Vector3(0, -860, 0);
             foreach (string name in new[] { "btnPause", "btnReset", "btnUndo", "btnHint", "btnVideo" }) Placeholders.Create(name, buttons);
+            Placeholders.Create("txtHintCoint", buttons.Find("btnHint"));
             foreach (string name in new[] { "btnHome", "btnSkip", "btnShop", "btnHonor" }) Placeholders.Create(name, root.transform);
-            HonorButtonNode(root, true);
-            MissionButtonNode(root);
+            Placeholders.Create("txtHalfCountDown", Node("contHalfTip", root.transform).transform);
+            Placeholders.Create("txtLevel", root.transform).transform.localPosition = new Vector3(0, 860, 0);
+            Placeholders.Create("txtGold", root.transform).transform.localPosition = new Vector3(150, 860, 0);
+            HonorButtonNode(root, true).transform.localPosition = new Vector3(-300, 860, 0);
+            MissionButtonNode(root).transform.localPosition = new Vector3(300, 860, 0);
         }
 
         /// <summary>The home screen's buttons beside the game list, and its honor and mission buttons.</summary>
@@ -53,10 +59,21 @@ namespace Host
             Wire(root, "btnGold", view.OnBtnGoldClicked);
             HonorButtonNode(root, false);
             MissionButtonNode(root);
+
+            // the last game played: its icon, section and level, the countdown, continue and close (the view's own
+            // texts first, so that each field finds its text)
+            foreach (string name in new[] { "txtLevel", "txtCoin", "txtTimeReward" }) Placeholders.Create(name, root.transform);
+            GameObject last = Node("lastPlayOnHome", root.transform);
+            view.lastPlayOnHome = last.AddComponent<LastPlayOnHome>();
+            view.lastPlayOnHome.imageGame = Add<Image>("imageGame", last.transform);
+            view.lastPlayOnHome.textLastLevel = Label("textLastLevel", last.transform, "");
+            view.lastPlayOnHome.textCountdown = Label("textCountdown", last.transform, "");
+            Wire(last, "btnContinue", view.OnLastPlayContinueClick);
+            Wire(last, "btnClose", view.OnLastPlayCloseClick);
         }
 
         /// <summary>The honor button: the rank icon of each honor level, its light and rank-change animation.</summary>
-        static void HonorButtonNode(GameObject root, bool inGame)
+        static GameObject HonorButtonNode(GameObject root, bool inGame)
         {
             GameObject honor = Node("honorButton", root.transform);
             var button = honor.AddComponent<HonorButton>();
@@ -69,10 +86,11 @@ namespace Host
             button.honorChangedAnimator = honor.AddComponent<Animator>();
             button.honorIcons = HonorManager.getHonorLevels().Select(level => Resources.Load<Sprite>("honor-" + level)).ToArray();
             Wire(honor, "honorBtn", button.onHonorClicked);
+            return honor;
         }
 
         /// <summary>The mission button, with its light and coin that show a reward to collect.</summary>
-        static void MissionButtonNode(GameObject root)
+        static GameObject MissionButtonNode(GameObject root)
         {
             GameObject mission = Node("btnMission", root.transform);
             var button = mission.AddComponent<MissionButton>();
@@ -81,6 +99,7 @@ namespace Host
             button.knifeLight = Add<Image>("knifeLight", mission.transform);
             button.coin = Add<Image>("coin", mission.transform);
             Wire(mission, "missionBtn", button.onMissionClicked);
+            return mission;
         }
 
         static void LevelSettlementPrefab(GameObject root)

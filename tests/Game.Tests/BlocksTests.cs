@@ -82,7 +82,6 @@ namespace Game.Tests
                 Assert.DoesNotContain("SceneLoadingView", screen);
                 Assert.Contains("txtLevel \"Novice 1 - 1\"", screen);
                 Assert.Contains("txtGold \"250\"", screen);
-                Assert.Contains("txtHintCoint \"30\"", screen);
                 Assert.Contains("btnSkip [button]", screen);
                 Assert.Contains("GuideHand [sprite finger-click] <GuideHand>", screen);
                 Assert.Contains("BlocksGuideCell(Clone)[0]", screen);
@@ -99,6 +98,7 @@ namespace Game.Tests
 
                 screen = s.Do("tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext", "wait 2", "screen");
                 Assert.Contains("txtLevel \"Novice 1 - 2\"", screen);
+                Assert.Contains("txtHintCoint \"30\"", screen);
                 Assert.DoesNotContain("btnSkip", screen);
                 Assert.DoesNotContain("[sprite finger", screen);
 
