@@ -174,7 +174,11 @@ namespace Host
                 else if (c is Button) sb.Append(((Button)c).interactable ? " [button]" : " [button, disabled]");
                 else if (c is Slider) sb.Append(string.Format(CultureInfo.InvariantCulture, " [slider {0:0.##}/{1:0.##}]", ((Slider)c).value, ((Slider)c).maxValue));
                 else if (c is Image && ((Image)c).sprite != null) sb.Append(" [image " + ((Image)c).sprite.name + "]");
-                else if (c is SpriteRenderer && ((SpriteRenderer)c).sprite != null && ((SpriteRenderer)c).color.a > 0) sb.Append(" [sprite " + ((SpriteRenderer)c).sprite.name + "]");
+                else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null && ((SpriteRenderer)c).color.a > 0)
+                {
+                    var sprite = (SpriteRenderer)c;
+                    sb.Append(" [sprite " + sprite.sprite.name + (sprite.color == Color.white ? "" : " #" + ColorUtility.ToHtmlStringRGB(sprite.color)) + "]");
+                }
                 else if (c is Image && ((Image)c).color != Color.white && ((Image)c).color.a > 0) sb.Append(" [#" + ColorUtility.ToHtmlStringRGB(((Image)c).color) + "]");
                 if (c is MonoBehaviour && c.GetType().Assembly != typeof(MonoBehaviour).Assembly && !IsMarker(c.GetType())) sb.Append(" <" + c.GetType().Name + ">");
             }
