@@ -131,9 +131,9 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 var list = new List<MemberInfo>();
+                // in declaration order, the base class's fields first (as Unity writes them)
                 for (Type t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsSerialized(f)) list.Insert(0, f);
+                    list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(IsSerialized));
                 return list;
             }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)
