@@ -173,7 +173,7 @@ namespace Host
                 else if (c is Toggle) sb.Append(((Toggle)c).isOn ? " [on]" : " [off]");
                 else if (c is Button) sb.Append(((Button)c).interactable ? " [button]" : " [button, disabled]");
                 else if (c is Slider) sb.Append(string.Format(CultureInfo.InvariantCulture, " [slider {0:0.##}/{1:0.##}]", ((Slider)c).value, ((Slider)c).maxValue));
-                else if (c is Image && ((Image)c).sprite != null) sb.Append(" [image " + ((Image)c).sprite.name + "]");
+                else if (c is Image && ((Image)c).overrideSprite != null) sb.Append(" [image " + ((Image)c).overrideSprite.name + "]");
                 else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null && ((SpriteRenderer)c).color.a > 0)
                 {
                     var sprite = (SpriteRenderer)c;
