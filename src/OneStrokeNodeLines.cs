@@ -244,7 +244,7 @@ public class OneStrokeNodeLines : MonoBehaviour
 
     public bool canGoToIndex(int nodeIndex)
     {
-        if(lines.Count > 1)
+        if(lines.Count > 1 && (twoWay || nodeIndex == nodeIndex2))
         {
             return true;
         }

@@ -12,7 +12,10 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
+        Material mat;
+        // no material set: the default UI material, as Unity's Graphic gives
+        public virtual Material material { get { return mat ?? defaultGraphicMaterial; } set { mat = value; } }
+        public static Material defaultGraphicMaterial { get; } = new Material { name = "Default UI Material" };
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
         public void SetAllDirty() { }

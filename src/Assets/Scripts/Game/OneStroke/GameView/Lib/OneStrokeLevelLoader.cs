@@ -167,7 +167,7 @@ public class OneStrokeLevelLoader : MonoBehaviour {
 			}
 		}
 
-		OnestrokeUserGuideView.showGuide(containsMultiLine, hasWormhole, hasOneDirectionLine, hasChangeDirectionNode);
+		Timer.Register(0.01f, () => OnestrokeUserGuideView.showGuide(containsMultiLine, hasWormhole, hasOneDirectionLine, hasChangeDirectionNode));
 		OneStrokeGuideManager.instance.init(successSteps, nodeControllers);
 		OneStrokeGuideManager.instance.playAnim();	
 
