@@ -25,6 +25,7 @@ namespace Host
             RegisterDotLine();
             RegisterFlow();
             RegisterFill();
+            RegisterOneStroke();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
