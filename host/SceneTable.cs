@@ -26,6 +26,7 @@ namespace Host
             RegisterFlow();
             RegisterFill();
             RegisterOneStroke();
+            RegisterUnrollBall();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
