@@ -111,8 +111,8 @@ public class TangramAreaUtils : MonoBehaviour {
     public Vector3 adjustPosition(Vector3 oriPos) {
         Vector2 startXY = getGameMainStartXY();
         float unit = getGameMainWidth() / CELL_COUNT;
-        float offsetX = (oriPos.x - startXY.x) % (unit);
-        float offsetY = (oriPos.y - startXY.y) % (unit);
+        float offsetX = ((oriPos.x - startXY.x) % unit + unit) % unit;
+        float offsetY = ((oriPos.y - startXY.y) % unit + unit) % unit;
         float deltaX = unit / 2 - offsetX;
         float deltaY = unit / 2 - offsetY;
         return new Vector3(oriPos.x + deltaX, oriPos.y + deltaY, oriPos.z);

@@ -257,7 +257,7 @@ public class TangramLevelSelector : MonoBehaviour
         }
         else if (ori < newIndex)
         {
-            levels.Insert(newIndex, levels[ori]);
+            levels.Insert(newIndex + 1, levels[ori]);
             levels.RemoveAt(ori);
         }
 
