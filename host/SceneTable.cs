@@ -27,6 +27,7 @@ namespace Host
             RegisterFill();
             RegisterOneStroke();
             RegisterUnrollBall();
+            RegisterTangram();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
