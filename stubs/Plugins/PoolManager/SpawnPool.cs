@@ -1,6 +1,7 @@
 // Stand-in for PathologicalGames PoolManager's SpawnPool and SpawnPoolsDict (PoolManager and InstanceHandler themselves
-// are the plugin's sources kept in src). A SpawnPool reuses instances: Spawn takes a despawned instance of the prefab
-// (or instantiates one), Despawn deactivates it and keeps it for the next Spawn.
+// are the plugin's sources kept in src). A SpawnPool reuses instances: Spawn takes the instance of the prefab despawned
+// longest ago, the first of its despawned list as the plugin's PrefabPool does (or instantiates one), Despawn
+// deactivates it and keeps it for the next Spawn.
 //
 // What a scene must hold: a GameObject with a SpawnPool component for each pool the code names (PoolManager.Pools["Pipes"]
 // and ["UI"]): its poolName set to that name (or the object named so), and every prefab the code spawns by name added to
@@ -19,7 +20,7 @@ namespace PathologicalGames
         public List<Transform> prefabs = new List<Transform>();
 
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
-        readonly Dictionary<Transform, Stack<Transform>> despawned = new Dictionary<Transform, Stack<Transform>>();
+        readonly Dictionary<Transform, Queue<Transform>> despawned = new Dictionary<Transform, Queue<Transform>>();
 
         internal string PoolName { get { return string.IsNullOrEmpty(poolName) ? gameObject.name : poolName; } }
 
@@ -50,9 +51,9 @@ namespace PathologicalGames
             }
             if (parent == null) parent = transform;
             Transform inst = null;
-            Stack<Transform> stack;
-            if (despawned.TryGetValue(prefab, out stack))
-                while (inst == null && stack.Count > 0) inst = stack.Pop();
+            Queue<Transform> queue;
+            if (despawned.TryGetValue(prefab, out queue))
+                while (inst == null && queue.Count > 0) inst = queue.Dequeue();
             if (inst == null)
             {
                 inst = Instantiate(prefab, parent, false);
@@ -78,12 +79,12 @@ namespace PathologicalGames
                 Debug.LogError(string.Format("SpawnPool {0}: {1} was not spawned by this pool", PoolName, instance != null ? instance.name : "null"));
                 return;
             }
-            Stack<Transform> stack;
-            if (!despawned.TryGetValue(prefab, out stack)) despawned[prefab] = stack = new Stack<Transform>();
-            if (stack.Contains(instance)) return;
+            Queue<Transform> queue;
+            if (!despawned.TryGetValue(prefab, out queue)) despawned[prefab] = queue = new Queue<Transform>();
+            if (queue.Contains(instance)) return;
             instance.gameObject.SetActive(false);
             instance.SetParent(parent != null ? parent : transform, false);
-            stack.Push(instance);
+            queue.Enqueue(instance);
         }
     }
 

@@ -58,11 +58,13 @@ namespace Plumber
         }
 
         /// <summary>
-        /// 编辑器中水管会增删: 每次着色和检查前取 LevelGenerator 下当前的水管
+        /// 编辑器中水管会增删, 矩阵大小会变: 每次着色和检查前取 LevelGenerator 当前的大小和水管
         /// </summary>
         private void RefreshPipes()
         {
             var generator = MonoSingleton<LevelGenerator>.Instance;
+            mMaxRow = generator.MaxRow;
+            mMaxCell = generator.MaxCell;
             IndexPipes(new List<PipeComponent>(generator.GetComponentsInChildren<PipeComponent>()));
         }
 
