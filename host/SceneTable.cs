@@ -28,6 +28,7 @@ namespace Host
             RegisterOneStroke();
             RegisterUnrollBall();
             RegisterTangram();
+            RegisterPlumber();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
