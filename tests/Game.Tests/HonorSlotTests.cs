@@ -85,7 +85,8 @@ namespace Game.Tests
                 Assert.DoesNotContain("SlotView", s.Do("tap " + Home + "giftPanel", "wait 1", "screen"));
                 if (type == "halfOff")
                 {
-                    Assert.Contains("txtHintCoint \"15\"", s.Do("tap " + Home + "group/BLOCKS", "wait 2", "screen"));
+                    // the hint price shows on the hint button, which a guide level hides until it is skipped
+                    Assert.Contains("txtHintCoint \"15\"", s.Do("tap " + Home + "group/BLOCKS", "wait 2", "tap HawkMain/CanvasRoot/GameView/btnSkip", "screen"));
                 }
             }
 
