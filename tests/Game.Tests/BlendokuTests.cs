@@ -202,6 +202,8 @@ namespace Game.Tests
                     screen = s.Do("tap " + Game + "buttons/btnHint", "wait 1", "tap " + Answer + "item" + (2 + 2 * i), "tap " + Game + "buttons/btnReset", "wait 1", "screen");
                     Assert.Equal(chaos.getLevelList().Select(l => l.color).OrderBy(c => c), Colours(screen, "answerArea").Values.OrderBy(c => c));
                 }
+                // the reset may deal the three free cells in their order, where no move is left to end the level: a swap first
+                s.Do("tap " + Answer + "item5", "tap " + Answer + "item8");
                 Assert.Contains("LevelSettleMentView", Solve(s, chaos));
                 Assert.DoesNotContain("exception", s.Errors);
             }
