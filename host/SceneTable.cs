@@ -24,6 +24,7 @@ namespace Host
             RegisterBlendoku();
             RegisterDotLine();
             RegisterFlow();
+            RegisterNumberLink();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();

@@ -129,9 +129,9 @@ namespace NumberLink
             }
         }
 
+        //提示的线和玩家画的线交叉时不删除玩家的线，由 CheckGameState 提示线交叉，玩家自己删除
         private void AddHintLine(Vector4 line)
         {
-            DeleteCrossedLines(line);
             List<GameObject> lines;
             pointLineDict.TryGetValue(line, out lines);
             GameObject lineObj = lines == null ? null : lines.Find(obj => !hintLineObjs.Contains(obj));
@@ -148,44 +148,6 @@ namespace NumberLink
             }
             hintLineObjs.Add(lineObj);
             hintLines.Add(line);
-        }
-
-        //删除和这条线交叉的线
-        private void DeleteCrossedLines(Vector4 line)
-        {
-            List<Vector4> crossedLines = new List<Vector4>();
-            foreach (var pair in pointLineDict)
-            {
-                Vector4 other = pair.Key;
-                if (pair.Value.Count <= 0)
-                {
-                    continue;
-                }
-                bool crossed;
-                if (line.y == line.w)
-                {
-                    crossed = other.x == other.z && line.x < other.x && other.x < line.z && other.y < line.y && line.y < other.w;
-                }
-                else
-                {
-                    crossed = other.y == other.w && line.y < other.y && other.y < line.w && other.x < line.x && line.x < other.z;
-                }
-                if (crossed)
-                {
-                    crossedLines.Add(other);
-                }
-            }
-            for (int i = 0; i < crossedLines.Count; i++)
-            {
-                Vector4 other = crossedLines[i];
-                Point start = new Point((int)other.x, (int)other.y);
-                Point end = new Point((int)other.z, (int)other.w);
-                int count = pointLineDict[other].Count;
-                for (int j = 0; j < count; j++)
-                {
-                    DeleteLineSafety(start, end);
-                }
-            }
         }
 
         public void SaveHint()
