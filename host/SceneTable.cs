@@ -29,6 +29,7 @@ namespace Host
             RegisterUnrollBall();
             RegisterTangram();
             RegisterPlumber();
+            RegisterNumberLink();
             RegisterViews();
             RegisterShareViews();
             RegisterMissions();
