@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    internal class HttpCall
+    internal partial class HttpCall
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool finished;
@@ -18,7 +18,7 @@ namespace UnityEngine
         public long code;
         public bool networkError;
         public Dictionary<string, string> headers = new Dictionary<string, string>();
-        public bool done { get { return finished; } }
+        public bool done { get { if (!finished) Pace(); return finished; } }
 
         public HttpCall(string url, HttpMethod method, byte[] body, Dictionary<string, string> requestHeaders, int timeoutSeconds)
         {
@@ -26,7 +26,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    var msg = new HttpRequestMessage(method, url);
+                    var msg = new HttpRequestMessage(method, ToServer(url));
                     if (body != null) msg.Content = new ByteArrayContent(body);
                     if (requestHeaders != null)
                         foreach (var h in requestHeaders)
@@ -43,7 +43,7 @@ namespace UnityEngine
                 }
                 catch (TaskCanceledException) { networkError = true; error = "Request timeout"; }
                 catch (Exception e) { networkError = true; error = e.InnerException != null ? e.InnerException.Message : e.Message; }
-                finished = true;
+                Finish();
             });
         }
     }

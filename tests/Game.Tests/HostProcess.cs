@@ -32,7 +32,8 @@ namespace Game.Tests
         readonly Process process;
         readonly StringBuilder errors = new StringBuilder();
 
-        public HostSession(string dataFolder, string scene = null)
+        /// <param name="server">the game server stand-in's address (the setting HAWK_SERVER), if any</param>
+        public HostSession(string dataFolder, string scene = null, string server = null)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + typeof(Host.Program).Assembly.Location + "\"" + (scene == null ? "" : " --scene " + scene))
             {
@@ -42,6 +43,8 @@ namespace Game.Tests
                 WorkingDirectory = dataFolder,
             };
             start.Environment["HAWK_DATA_PATH"] = dataFolder;
+            start.Environment.Remove("HAWK_SERVER");
+            if (server != null) start.Environment["HAWK_SERVER"] = server;
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
             process.BeginErrorReadLine();

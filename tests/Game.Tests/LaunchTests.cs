@@ -12,7 +12,7 @@ namespace Game.Tests
         public void TheStartReachesHomeWithTheGamesThatAreOn()
         {
             string folder = HostProcess.NewFolder();
-            string screen = HostProcess.Run(folder, "wait 6", "screen");
+            string screen = HostProcess.Run(folder, "wait 2", "screen");
 
             Assert.DoesNotContain("LauncherView", screen);
             Assert.Contains("CanvasRoot\n    HomeView <HomeView>", screen);
@@ -40,7 +40,7 @@ namespace Game.Tests
             var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, object>>(prefs);
             values["KEY_LANGUAGETYPE"] = "zh";
             File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), Newtonsoft.Json.JsonConvert.SerializeObject(values));
-            string screen = HostProcess.Run(folder, "wait 6", "screen");
+            string screen = HostProcess.Run(folder, "wait 2", "screen");
             Assert.Contains("txtCoin \"250\"", screen);
             Assert.DoesNotContain("Toast(Clone)", screen);
             Assert.Contains("txtGameName \"折纸\"", screen);

@@ -135,13 +135,13 @@ namespace Game.Tests
         public void TheNewPlayerRewardAndTheNewFeaturesShowOnce()
         {
             string folder = HostProcess.NewFolder();
-            Assert.Contains("messageText \"50 coins\"", HostProcess.Run(folder, "wait 6", "screen"));
+            Assert.Contains("messageText \"50 coins\"", HostProcess.Run(folder, "wait 2", "screen"));
 
             // an upgrade from an older version tells of the games not played yet, once
             EditPrefs(folder, "VersionCode", version => "1.3.2");
             Assert.Contains("messageText \"Kami, Dot Line, Connect, Huedoku, Tangram, Blocks, Number Link, One Stroke, Rolling Ball, Plumber\"",
-                HostProcess.Run(folder, "wait 6", "screen"));
-            Assert.DoesNotContain("Toast(Clone)", HostProcess.Run(folder, "wait 6", "screen"));
+                HostProcess.Run(folder, "wait 2", "screen"));
+            Assert.DoesNotContain("Toast(Clone)", HostProcess.Run(folder, "wait 2", "screen"));
         }
 
         [Fact]

@@ -48,6 +48,7 @@ public class LauncherView : MonoBehaviour
     /// <param name="action"></param>
     public static void SetProgress(string strProgress, int progress, float duration = 0.2f,Action action = null)
     {
+        Instance.txtProgress.text = strProgress;
         Instance.sliderProgress.DoSliderValueTween(Instance.sliderProgress.value, progress / 100f, duration,action);
     }
 }
