@@ -127,15 +127,7 @@ namespace Host
             ButtonNode("exchange", list.transform, "Exchange", selector.exchange);
             ButtonNode("insert", list.transform, "Insert", selector.insert);
 
-            var scroll = UIRect("ScrollList", list.transform, new Vector2(0.5f, 0.5f), new Vector2(1000, 640), new Vector2(0, -400));
-            var content = UIRect("Content", scroll, new Vector2(0.5f, 1f), new Vector2(1000, 0), new Vector2(0, 320));
-            var grid = content.gameObject.AddComponent<GridLayoutGroup>();
-            grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-            grid.constraintCount = 1;
-            grid.cellSize = new Vector2(1000, 300);
-            selector.ScrollList = scroll.gameObject.AddComponent<LoopVerticalScrollRect>();
-            selector.ScrollList.content = content;
-            selector.ScrollList.prefabSource.prefabName = "BlocksLevelSelectorItem";
+            selector.ScrollList = LevelList(list.transform, 300, "BlocksLevelSelectorItem");
 
             var modify = modifyPanel.AddComponent<BlocksLevelModify>();
             modify.grid = Node("grid", modifyPanel.transform);

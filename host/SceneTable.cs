@@ -142,6 +142,22 @@ namespace Host
             return dropdown;
         }
 
+        /// <summary>A level tool's list: a scroll view with a row a level (rows of the given height, made from the named
+        /// prefab), as the Blocks and Tangram tools have it.</summary>
+        static LoopVerticalScrollRect LevelList(Transform parent, float rowHeight, string rowPrefab)
+        {
+            var scroll = UIRect("ScrollList", parent, new Vector2(0.5f, 0.5f), new Vector2(1000, 640), new Vector2(0, -400));
+            var content = UIRect("Content", scroll, new Vector2(0.5f, 1f), new Vector2(1000, 0), new Vector2(0, 320));
+            var grid = content.gameObject.AddComponent<GridLayoutGroup>();
+            grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            grid.constraintCount = 1;
+            grid.cellSize = new Vector2(1000, rowHeight);
+            var list = scroll.gameObject.AddComponent<LoopVerticalScrollRect>();
+            list.content = content;
+            list.prefabSource.prefabName = rowPrefab;
+            return list;
+        }
+
         // ---------- scenes ----------
 
         /// <summary>The launch scene: the launcher config, the persistent root "HawkMain" (GameLauncher, which keeps it

@@ -114,15 +114,7 @@ namespace Host
             ButtonNode("exchange", list.transform, "Exchange", selector.exchange);
             ButtonNode("insert", list.transform, "Insert", selector.insert);
 
-            var scroll = UIRect("ScrollList", list.transform, new Vector2(0.5f, 0.5f), new Vector2(1000, 640), new Vector2(0, -400));
-            var content = UIRect("Content", scroll, new Vector2(0.5f, 1f), new Vector2(1000, 0), new Vector2(0, 320));
-            var grid = content.gameObject.AddComponent<GridLayoutGroup>();
-            grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-            grid.constraintCount = 1;
-            grid.cellSize = new Vector2(1000, 320);
-            selector.ScrollList = scroll.gameObject.AddComponent<LoopVerticalScrollRect>();
-            selector.ScrollList.content = content;
-            selector.ScrollList.prefabSource.prefabName = "TangramLevelSelectorItem";
+            selector.ScrollList = LevelList(list.transform, 320, "TangramLevelSelectorItem");
 
             // the manual editor: 11x11 grid nodes, 80 px apart, row 0 at the bottom as on the game's board
             var editor = modifyPanel.AddComponent<TangramLevelGenerator2>();

@@ -91,10 +91,7 @@ namespace Game.Tests
             }
 
             // half an hour later (the time of the last gift set back) the gift is ready again
-            string path = Path.Combine(folder, "PlayerPrefs.json");
-            var values = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(path));
-            values["PUZZLEBOX_LAST_GOT_TIMEREWARD"] = Newtonsoft.Json.JsonConvert.SerializeObject(DateTime.Now.AddMinutes(-31));
-            File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(values));
+            HostProcess.EditPrefs(folder, prefs => prefs["PUZZLEBOX_LAST_GOT_TIMEREWARD"] = Newtonsoft.Json.JsonConvert.SerializeObject(DateTime.Now.AddMinutes(-31)));
             string again = HostProcess.Run(folder, "wait 6", "screen", "tap " + Home + "giftPanel", "wait 1", "screen");
             Assert.Contains("statuImage [image timerReward]", again);
             Assert.Contains("SlotView <SlotView>", again);

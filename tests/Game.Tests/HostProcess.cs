@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -20,6 +21,34 @@ namespace Game.Tests
             string folder = Path.Combine(Path.GetTempPath(), "hawk-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>A new player's data folder: a first run that reaches Home and saves the player.</summary>
+        public static string NewPlayer()
+        {
+            string folder = NewFolder();
+            Run(folder, "wait 6");
+            return folder;
+        }
+
+        /// <summary>Changes the saved values between two runs, as the program finds them after a restart.</summary>
+        public static void EditPrefs(string folder, Action<JObject> edit)
+        {
+            string file = Path.Combine(folder, "PlayerPrefs.json");
+            JObject prefs = JObject.Parse(File.ReadAllText(file));
+            edit(prefs);
+            File.WriteAllText(file, prefs.ToString());
+        }
+
+        /// <summary>Changes the saved game data (the player, unlocks, ...: JSON kept in one saved value) between two runs.</summary>
+        public static void EditGameData(string folder, Action<JObject> edit)
+        {
+            EditPrefs(folder, prefs =>
+            {
+                JObject data = JObject.Parse((string)prefs["PUZZLEBOX_GAMEDATA"]);
+                edit(data);
+                prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Newtonsoft.Json.Formatting.None);
+            });
         }
     }
 

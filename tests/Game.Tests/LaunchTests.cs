@@ -37,9 +37,7 @@ namespace Game.Tests
             Assert.Contains("PUZZLEBOX_GAMEDATA", prefs);
 
             // the language chosen in HPrefs names the games in it after the restart
-            var values = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, object>>(prefs);
-            values["KEY_LANGUAGETYPE"] = "zh";
-            File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), Newtonsoft.Json.JsonConvert.SerializeObject(values));
+            HostProcess.EditPrefs(folder, values => values["KEY_LANGUAGETYPE"] = "zh");
             string screen = HostProcess.Run(folder, "wait 2", "screen");
             Assert.Contains("txtCoin \"250\"", screen);
             Assert.DoesNotContain("Toast(Clone)", screen);

@@ -83,18 +83,15 @@ namespace Game.Tests
         [Fact]
         public void TheNextDayTheDailyMissionsStartAgainAndMilestonesStay()
         {
-            string folder = HostProcess.NewFolder();
-            HostProcess.Run(folder, "wait 6");
+            string folder = HostProcess.NewPlayer();
             // yesterday three levels were done and their reward claimed; the player is at level 5
-            string file = Path.Combine(folder, "PlayerPrefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(file));
-            prefs["TASK_DAY_dailyLevelComplete"] = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
-            prefs["TASK_PROGRESS_dailyLevelComplete"] = "3";
-            prefs["TASK_CLAIMED_dailyLevelComplete"] = "true";
-            JObject data = JObject.Parse((string)prefs["PUZZLEBOX_GAMEDATA"]);
-            data["player"]["level"] = 5;
-            prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Newtonsoft.Json.Formatting.None);
-            File.WriteAllText(file, prefs.ToString());
+            HostProcess.EditPrefs(folder, prefs =>
+            {
+                prefs["TASK_DAY_dailyLevelComplete"] = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+                prefs["TASK_PROGRESS_dailyLevelComplete"] = "3";
+                prefs["TASK_CLAIMED_dailyLevelComplete"] = "true";
+            });
+            HostProcess.EditGameData(folder, data => data["player"]["level"] = 5);
 
             using (var s = new HostSession(folder))
             {

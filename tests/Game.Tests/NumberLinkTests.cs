@@ -66,14 +66,8 @@ namespace Game.Tests
         /// level is set to 2 in the saved data before the next start, which unlocks the games up to the player's level.</summary>
         static HostSession Unlocked()
         {
-            string folder = HostProcess.NewFolder();
-            HostProcess.Run(folder, "wait 6");
-            string file = Path.Combine(folder, "PlayerPrefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(file));
-            JObject data = JObject.Parse((string)prefs["PUZZLEBOX_GAMEDATA"]);
-            data["player"]["level"] = 2;
-            prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Newtonsoft.Json.Formatting.None);
-            File.WriteAllText(file, prefs.ToString());
+            string folder = HostProcess.NewPlayer();
+            HostProcess.EditGameData(folder, data => data["player"]["level"] = 2);
             return new HostSession(folder);
         }
 

@@ -29,14 +29,8 @@ namespace Game.Tests
         /// new player, whose saved game list then gets ONESTROKE, as a level-up would add it.</summary>
         static string Unlocked()
         {
-            string folder = HostProcess.NewFolder();
-            HostProcess.Run(folder, "wait 6");
-            string file = Path.Combine(folder, "PlayerPrefs.json");
-            var prefs = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file));
-            JObject data = JObject.Parse(prefs["PUZZLEBOX_GAMEDATA"]);
-            ((JArray)data["unlocks"]["games"]).Add("ONESTROKE");
-            prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Formatting.None);
-            File.WriteAllText(file, JsonConvert.SerializeObject(prefs));
+            string folder = HostProcess.NewPlayer();
+            HostProcess.EditGameData(folder, data => ((JArray)data["unlocks"]["games"]).Add("ONESTROKE"));
             return folder;
         }
 

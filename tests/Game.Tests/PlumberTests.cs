@@ -49,14 +49,8 @@ namespace Game.Tests
         /// game data's unlock list gets the game between two runs.</summary>
         static string UnlockedFolder()
         {
-            string folder = HostProcess.NewFolder();
-            HostProcess.Run(folder, "wait 6");
-            string path = Path.Combine(folder, "PlayerPrefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(path));
-            JObject data = JObject.Parse((string)prefs["PUZZLEBOX_GAMEDATA"]);
-            ((JArray)data["unlocks"]["games"]).Add("PLUMBER");
-            prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Formatting.None);
-            File.WriteAllText(path, prefs.ToString());
+            string folder = HostProcess.NewPlayer();
+            HostProcess.EditGameData(folder, data => ((JArray)data["unlocks"]["games"]).Add("PLUMBER"));
             return folder;
         }
 

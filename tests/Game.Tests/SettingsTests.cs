@@ -14,15 +14,6 @@ namespace Game.Tests
         const string Setting = Root + "SettingView/";
         const string OpenSettings = "tap " + Root + "HomeView/btnSetting";
 
-        /// <summary>Changes one saved value between two runs, as the program would find it after a restart.</summary>
-        static void EditPrefs(string folder, string key, Func<string, string> edit)
-        {
-            string file = Path.Combine(folder, "PlayerPrefs.json");
-            var values = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(file));
-            values[key] = edit((string)values[key]);
-            File.WriteAllText(file, JsonConvert.SerializeObject(values));
-        }
-
         [Fact]
         public void SoundAndPushSwitchedOffStayOffAfterARestart()
         {
@@ -105,7 +96,7 @@ namespace Game.Tests
         {
             string folder = HostProcess.NewFolder();
             HostProcess.Run(folder, "wait 6");
-            EditPrefs(folder, "PUZZLEBOX_GAMEDATA", data => data.Replace("\"level\":0,\"exp\":0", "\"level\":3,\"exp\":5"));
+            HostProcess.EditGameData(folder, data => { data["player"]["level"] = 3; data["player"]["exp"] = 5; });
             using (var s = new HostSession(folder))
             {
                 string screen = s.Do("wait 6", "tap " + Root + "HomeView/btnPlayerExp", "wait 1", "screen");
@@ -138,7 +129,7 @@ namespace Game.Tests
             Assert.Contains("messageText \"50 coins\"", HostProcess.Run(folder, "wait 2", "screen"));
 
             // an upgrade from an older version tells of the games not played yet, once
-            EditPrefs(folder, "VersionCode", version => "1.3.2");
+            HostProcess.EditPrefs(folder, prefs => prefs["VersionCode"] = "1.3.2");
             Assert.Contains("messageText \"Kami, Dot Line, Connect, Huedoku, Tangram, Blocks, Number Link, One Stroke, Rolling Ball, Plumber\"",
                 HostProcess.Run(folder, "wait 2", "screen"));
             Assert.DoesNotContain("Toast(Clone)", HostProcess.Run(folder, "wait 2", "screen"));

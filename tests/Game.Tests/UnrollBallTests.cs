@@ -54,14 +54,8 @@ namespace Game.Tests
         /// between two runs.</summary>
         static string PlayerAtLevel4()
         {
-            string folder = HostProcess.NewFolder();
-            HostProcess.Run(folder, "wait 6");
-            string file = Path.Combine(folder, "PlayerPrefs.json");
-            JObject prefs = JObject.Parse(File.ReadAllText(file));
-            JObject data = JObject.Parse((string)prefs["PUZZLEBOX_GAMEDATA"]);
-            data["player"]["level"] = 4;
-            prefs["PUZZLEBOX_GAMEDATA"] = data.ToString(Newtonsoft.Json.Formatting.None);
-            File.WriteAllText(file, prefs.ToString());
+            string folder = HostProcess.NewPlayer();
+            HostProcess.EditGameData(folder, data => data["player"]["level"] = 4);
             return folder;
         }
 
