@@ -17,6 +17,7 @@ namespace Host
             Placeholders.Prefabs["View/SectionSelectView"] = root => Wire(root, "btnBack", root.GetComponent<SectionSelectView>().OnBackClicked);
             Placeholders.Prefabs["View/LevelSelectView"] = LevelSelectPrefab;
             Placeholders.Prefabs["View/Dialogs/PauseView"] = PausePrefab;
+            Placeholders.Prefabs["View/Dialogs/UnLockGameView"] = UnLockGamePrefab;
             Placeholders.Prefabs["View/Dialogs/UnLockSectionView"] = UnLockSectionPrefab;
             Placeholders.Prefabs["View/Dialogs/UnLockNewGameView"] = UnLockNewGamePrefab;
         }
@@ -129,6 +130,15 @@ namespace Host
             Wire(root, "btnAskFriends", view.OnAskFriends);
             Wire(root, "btnClose", view.OnBtnCloseClicked);
             Add<Toggle>("soundToggle", root.transform).onValueChanged.AddListener(view.OnToggleSoundValueChanged);
+        }
+
+        static void UnLockGamePrefab(GameObject root)
+        {
+            var view = root.GetComponent<UnLockGameView>();
+            Wire(root, "unlockObject", view.OnBtnUnlockGameClicked);
+            Wire(root, "btnVideo", view.OnBtnWatchVideoClicked);
+            Wire(root, "btnEnter", view.OnBtnEnterClicked);
+            Wire(root, "btnClose", view.OnBtnCloseClicked);
         }
 
         static void UnLockSectionPrefab(GameObject root)

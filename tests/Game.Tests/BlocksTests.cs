@@ -233,5 +233,77 @@ namespace Game.Tests
                     }
                 }
         }
+
+        [Fact]
+        public void ALockedGameOpensWithCoinsOrForATrialAfterAVideo()
+        {
+            const string Unlock = "HawkMain/CanvasRoot/UnLockGameView/";
+            const string Next = "tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext";
+            string OneStroke(string screen) => screen.Substring(screen.IndexOf("ONESTROKE [button]"), screen.IndexOf("UNROLLBALL [button]") - screen.IndexOf("ONESTROKE [button]"));
+            string folder = HostProcess.NewPlayer();
+            using (var s = new HostSession(folder))
+            {
+                string screen = s.Do("wait 6", "tap " + Home + "group/ONESTROKE", "wait 1", "screen");
+                Assert.Contains("txtUnlockLevel \"You need to reach level 3\"", screen);
+                Assert.Contains("txtUnlockCoin \"300\"", screen);
+                // 250 coins are too few: the game stays locked
+                screen = s.Do("tap " + Unlock + "unlockObject", "wait 2", "screen");
+                Assert.Contains("UnLockGameView", screen);
+                Assert.Contains("txtCoin \"250\"", screen);
+                screen = s.Do("tap " + Unlock + "btnClose", "wait 1", "screen");
+                Assert.DoesNotContain("UnLockGameView", screen);
+                Assert.Contains("LOCKED", OneStroke(screen));
+
+                // the trial: the first three levels, then the dialog in the game says so; its close leads home
+                screen = s.Do("tap " + Home + "group/ONESTROKE", "wait 1", "tap " + Unlock + "btnVideo", "wait 3", "screen");
+                Assert.Contains("[ads] rewarded video TryGame watched to the end", screen);
+                for (int level = 0; level < 3; level++)
+                {
+                    Assert.Contains("txtLevel \"Novice 1 - " + (level + 1) + "\"", screen);
+                    if (level == 2) s.Do("tap HawkMain/CanvasRoot/OnestrokeUserGuideView/btnClose", "wait 1");
+                    s.Do(OneStrokeTests.Play(screen, OneStrokeTests.Level(1, level)), "wait 2");
+                    screen = s.Do(Next, "wait 3", "screen");
+                }
+                Assert.Contains("txtUnlockLevel \"You can play 3 levels for free\"", screen);
+                Assert.DoesNotContain("btnEnter", screen.Substring(screen.IndexOf("UnLockGameView")));
+                screen = s.Do("tap " + Unlock + "btnClose", "wait 3", "screen");
+                Assert.Contains("HomeView", screen);
+                Assert.Contains("txtLevelProgress \"3/10\"", OneStroke(screen));
+                Assert.Contains("Text \"Trial\"", OneStroke(screen));
+                // a game tried once opens its sections from the dialog's enter
+                screen = s.Do("tap " + Home + "group/ONESTROKE", "wait 1", "tap " + Unlock + "btnEnter", "wait 2", "screen");
+                Assert.Contains("SectionSelectView", screen);
+            }
+
+            HostProcess.EditGameData(folder, data => data["player"]["coin"] = 320);
+            using (var s = new HostSession(folder))
+            {
+                string screen = s.Do("wait 6", "tap " + Home + "group/ONESTROKE", "wait 1", "tap " + Unlock + "unlockObject", "wait 2", "screen");
+                Assert.Contains("[analytics] unlock_game from=ONESTROKE method=buy", screen);
+                Assert.Contains("txtCoin \"20\"", screen);
+                Assert.DoesNotContain("LOCKED", OneStroke(screen));
+                screen = s.Do("tap " + Home + "group/ONESTROKE", "wait 2", "screen");
+                Assert.DoesNotContain("UnLockGameView", screen);
+                Assert.Contains("SectionSelectView", screen);
+            }
+        }
+
+        [Fact]
+        public void NextAfterTheGamesLastLevelLeadsHome()
+        {
+            string folder = HostProcess.NewPlayer();
+            HostProcess.EditGameData(folder, data => data["level"]["progress"] = Newtonsoft.Json.Linq.JArray.Parse(
+                "[{'type':6,'sections':[{'id':1,'levels':[0,1,2,3,4]},{'id':2,'levels':[0,1,2,3]}]}]"));
+            using (var s = new HostSession(folder))
+            {
+                string screen = s.Do("wait 6", "tap " + Home + "group/BLOCKS", "wait 2", "tap HawkMain/CanvasRoot/SectionSelectView/group/2", "wait 2",
+                    "tap HawkMain/CanvasRoot/LevelSelectView/group/5", "wait 2", "screen");
+                Assert.Contains("txtLevel \"Regular 1 - 5\"", screen);
+                Solve(s, 2, 4);
+                screen = s.Do("tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext", "wait 3", "screen");
+                Assert.Contains("HomeView", screen);
+                Assert.Contains("txtLevelProgress \"10/10\"", screen.Substring(screen.IndexOf("BLOCKS [button]")));
+            }
+        }
     }
 }

@@ -79,6 +79,13 @@ namespace Game.Tests
                 Assert.Equal("保存成功", run.Find("Canvas/result/txt").GetComponent<Text>().text);
                 string[] saved = File.ReadAllLines(Path.Combine(run.Folder, "data.txt"));
                 Assert.Equal("{\"length\":3,\"start\":0,\"unfill\":[4],\"cross\":[],\"hole\":[],\"answer\":[" + string.Join(",", lines[0]) + "]}", Assert.Single(saved));
+
+                // a corner blocked too: no way left, and the board is not saved
+                run.Do("tap " + Grid + 2);
+                Assert.Equal("无解", Solve(run));
+                run.Do("tap Canvas/save");
+                Assert.Equal("求解后才能保存", run.Find("Canvas/result/txt").GetComponent<Text>().text);
+                Assert.Single(File.ReadAllLines(Path.Combine(run.Folder, "data.txt")));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Game.Tests
         const string Next = "tap HawkMain/CanvasRoot/LevelSettleMentView/btnNext";
         const string Guide = "HawkMain/CanvasRoot/OnestrokeUserGuideView/";
 
-        static OneStrokeLevelData Level(int section, int level)
+        internal static OneStrokeLevelData Level(int section, int level)
         {
             var chapter = JsonHelper.DeserializeObject<OneStrokeChapterData>(BlocksTests.SectionText("onestroke_" + section + ".txt"));
             return chapter.getLevels().Single(l => l.getLevelIndex() == level);
@@ -49,7 +49,7 @@ namespace Game.Tests
 
         /// <summary>The stored path drawn with one drag: after a wormhole the path goes on from its partner, so the finger
         /// goes on from the node it entered.</summary>
-        static string Play(string screen, OneStrokeLevelData level)
+        internal static string Play(string screen, OneStrokeLevelData level)
         {
             List<int> steps = level.getSteps();
             return Drag(screen, steps.Select((n, i) => i > 0 && level.getNodes()[n].getWormHoleIndex() != -1 ? level.getNodes()[n].getWormHoleIndex() : n).ToArray());

@@ -174,6 +174,7 @@ public class FillGenController : MonoBehaviour
 
     public void sovle()
     {
+        canSave = false;
         resultObj.SetActive(true);
         if (builder.start == -1)
         {

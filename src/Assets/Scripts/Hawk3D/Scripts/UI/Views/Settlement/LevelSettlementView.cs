@@ -47,6 +47,12 @@ public class LevelSettlementView : AnimateView
 
     public void OnBtnNextClicked()
     {
+        // 最后一关之后没有下一关: 回首页
+        if (LevelManager.isEndLevelInGame())
+        {
+            OnBtnHomeClicked();
+            return;
+        }
         Singleton<ContextManager>.Instance.Pop(UIType.LevelSettleMentView);
         LevelManager.playNextLevel();
     }
