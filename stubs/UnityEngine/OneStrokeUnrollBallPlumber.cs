@@ -1,5 +1,4 @@
 // Part of the engine stand-in (Unity's own members that the OneStroke, UnrollBall and Plumber code calls): UnityException.
-// (Rect.zero, SpriteRenderer.size, GUIUtility and Gizmos, which they call too, are in KamiDotLineFlow.cs.)
 using System;
 
 namespace UnityEngine

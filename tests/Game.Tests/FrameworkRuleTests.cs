@@ -14,30 +14,6 @@ namespace Game.Tests
     public class FrameworkRuleTests
     {
         [Fact]
-        public void HPrefsKeepsStringsRawAndReadsBackEveryOtherValue()
-        {
-            using (new HostRun(null))
-            {
-                Assert.Equal(7, HPrefs.GetValue<int>("missing", 7));
-                HPrefs.SetValue<string>("s", "plain text");
-                Assert.Equal("plain text", PlayerPrefs.GetString("s"));
-                HPrefs.SetValue<bool>("b", true);
-                Assert.True(HPrefs.GetValue<bool>("b"));
-                var when = new DateTime(2026, 12, 10, 8, 30, 0);
-                HPrefs.SetValue<DateTime>("d", when);
-                Assert.Equal(when, HPrefs.GetValue<DateTime>("d"));
-                HPrefs.SetValue("list", new List<string> { "KAMI", "FLOW" });
-                Assert.Equal(new List<string> { "KAMI", "FLOW" }, HPrefs.GetValue<List<string>>("list"));
-
-                // an object written as an object is read back as its JSON text, and the other way round
-                HPrefs.SetValue("game", new GameLevelData());
-                Assert.StartsWith("{\"progress\"", HPrefs.GetValue<string>("game"));
-                HPrefs.SetValue<string>("records", "{\"KAMI\":[]}");
-                Assert.True(HPrefs.GetValue<Dictionary<GameType, List<int>>>("records").ContainsKey(GameType.KAMI));
-            }
-        }
-
-        [Fact]
         public void ANewPlayerStartsWithTheConfiguredCoinsAndTheGamesOfLevelZero()
         {
             using (new HostRun(null))

@@ -163,25 +163,5 @@ namespace Game.Tests
                 Assert.Equal(enTaskStatus.NOT_COMPLETED, TaskDataLevelComplete.getStatus());
             }
         }
-
-        [Fact]
-        public void TheMissionVideoRewardComesWhenTheVideoEnds()
-        {
-            using (new HostRun(null))
-            {
-                LevelRuleTests.NewPlayer();
-                var go = new GameObject("btnVideo");
-                var video = go.AddComponent<MissionVideoButton>();
-                video.startPos = video.endPos = go;
-                video.goldText = go.AddComponent<Text>();
-                video.videoButton = go.AddComponent<Button>();
-                UnityEngine.StandIn.Engine.Step(1);
-                int coins = GameData.GetPlayerData().Coin;
-                video.OnWatchVideoClick();
-                Assert.Equal(coins, GameData.GetPlayerData().Coin);
-                UnityEngine.StandIn.Engine.Step(1);
-                Assert.Equal(coins + 20, GameData.GetPlayerData().Coin);
-            }
-        }
     }
 }

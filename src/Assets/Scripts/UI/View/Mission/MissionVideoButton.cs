@@ -50,7 +50,9 @@ public class MissionVideoButton : MonoBehaviour
             return;
         }
 
-        AdsManager.CreateAd(AdPosition.MissonReward, (bool succ) => OnRewardVideoClose(videoFrom));
+        AdsManager.CreateAd(AdPosition.MissonReward);
+
+        OnRewardVideoClose(videoFrom);
     }
 
     private void OnRewardVideoClose(string from)
