@@ -151,6 +151,10 @@ public class TangramLevelManager : ILevelManager
     {
         //当前关卡
         TangramChapterData chapterdata = LoadChapterData(currentChapter);
+        if (chapterdata == null || chapterdata.getLevels() == null)
+        {
+            return;
+        }
         LevelData levelData = getLevel(currentChapter, currentLevel);
         //自增关卡
         if (currentLevel >= chapterdata.getLevels().Count - 1)
