@@ -22,7 +22,7 @@ public class ShapAreaUtils
             float lenC = Vector2.Distance(p3, p1);
             //使用海伦公式计算面积
             float p = (lenA + lenB + lenC) / 2;
-            float areaS = (float)Math.Sqrt(p * (p - lenA) * (p - lenB) * (float)(p - lenC));
+            float areaS = (float)Math.Sqrt(Math.Max(0f, p * (p - lenA) * (p - lenB) * (float)(p - lenC)));
  
             area += areaS;
         }
