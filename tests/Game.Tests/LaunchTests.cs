@@ -43,6 +43,10 @@ namespace Game.Tests
             Assert.DoesNotContain("Toast(Clone)", screen);
             Assert.Contains("txtGameName \"折纸\"", screen);
             Assert.DoesNotContain("txtGameName \"Kami\"", screen);
+
+            // saved game data that reads back as null: the start goes on with fresh game data
+            HostProcess.EditPrefs(folder, values => values["PUZZLEBOX_GAMEDATA"] = "null");
+            Assert.Contains("CanvasRoot\n    HomeView <HomeView>", HostProcess.Run(folder, "wait 2", "screen"));
         }
     }
 }

@@ -185,6 +185,7 @@ public class GameData
                         if (_instance == null)
                         {
                             error ="///GameData reload过程，有可能数据格式不对,升级？"+data;
+                            _instance = new GameData();
                         }
                         if (_instance.mGameLevelData == null)
                         {
