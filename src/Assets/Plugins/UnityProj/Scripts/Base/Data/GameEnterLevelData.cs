@@ -80,6 +80,7 @@ public class GameEnterLevelRecordData
                 enterLevel1=new List<EnterLevelRecord>();
             }
             enterLevels[g2] = enterLevel1;
+            enterLevels[g1] = enterLevel2;
         }
         Save();
     }
