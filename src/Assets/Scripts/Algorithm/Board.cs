@@ -127,7 +127,7 @@ public class Board : IEquatable<Board>, IComparable<Board>
 
             int rightCell = 0;
             Vector2 rightMove = Vector2.zero;
-            for (int i = (int)block.allPosition[block.allPosition.Count - 1].getIntY(); i < length; i++)
+            for (int i = (int)block.allPosition[block.allPosition.Count - 1].getIntY() + 1; i < length; i++)
             {
                 if (value[(int)block.allPosition[0].getIntX(), i] == 0)
                 {
@@ -145,7 +145,7 @@ public class Board : IEquatable<Board>, IComparable<Board>
         {
             int leftCell = 0;
             Vector2 leftMove = Vector2.zero;
-            for (int i = (int)block.allPosition[0].getIntX(); i >= 0; i--)
+            for (int i = (int)block.allPosition[0].getIntX() - 1; i >= 0; i--)
             {
                 if (value[i, (int)block.allPosition[0].getIntY()] == 0)
                 {
@@ -161,7 +161,7 @@ public class Board : IEquatable<Board>, IComparable<Board>
 
             int rightCell = 0;
             Vector2 rightMove = Vector2.zero;
-            for (int i = (int)block.allPosition[block.allPosition.Count - 1].getIntX(); i < length; i++)
+            for (int i = (int)block.allPosition[block.allPosition.Count - 1].getIntX() + 1; i < length; i++)
             {
                 if (value[i, (int)block.allPosition[0].getIntY()] == 0)
                 {
