@@ -59,7 +59,7 @@ namespace NumberLink
         protected virtual void Update()
         {
             //不响应UI对象上的触摸事件
-            if (EventSystem.current.IsPointerOverGameObject() || GUIUtility.hotControl != 0)
+            if (!Input.GetMouseButtonUp(0) && (EventSystem.current.IsPointerOverGameObject() || GUIUtility.hotControl != 0))
             {
                 return;
             }
