@@ -326,7 +326,7 @@ public class BlendokuGeneratorController : MonoBehaviour
 
     public void OnPrevLevelClick()
     {
-        if (CurrentLevelNum == 1)
+        if (CurrentLevelNum <= 1)
             return;
         CurrentLevelNum--;
         ShowLevelData();
@@ -335,7 +335,7 @@ public class BlendokuGeneratorController : MonoBehaviour
 
     public void OnNextLevelClick()
     {
-        if (CurrentLevelNum == levelDataList.Count)
+        if (CurrentLevelNum >= levelDataList.Count)
             return;
         CurrentLevelNum++;
         ShowLevelData();
