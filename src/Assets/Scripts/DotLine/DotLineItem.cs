@@ -151,6 +151,9 @@ namespace DotLine
             shadowRenderer.sortingOrder = GameUtils.GetShadowSortingOrder(lineRenderer.sortingOrder);
             shadowRenderer.startColor = shadowColor;
             shadowRenderer.endColor = shadowColor;
+            Vector3[] linePositions = new Vector3[lineRenderer.positionCount];
+            lineRenderer.GetPositions(linePositions);
+            SetShadowPositions(linePositions);
         }
 
         private void SetShadowPositions(Vector3[] linePositions)
