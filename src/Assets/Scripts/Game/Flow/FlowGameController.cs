@@ -320,7 +320,7 @@ public class FlowGameController : MonoBehaviour
                 } else {
                     onVertexEnter(vertexToUI[hintPath.path[i].name], true);
                     if (i == hintPath.path.Count - 1) {
-                        onVertexUp(vertexToUI[hintPath.path[i].name]);
+                        onVertexUp(vertexToUI[hintPath.path[0].name]);
                     }
                 }
                 vertexToUI[hintPath.path[i].name].isHint = true;
