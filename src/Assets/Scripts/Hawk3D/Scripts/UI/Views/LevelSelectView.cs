@@ -152,7 +152,7 @@ public class LevelSelectView : AnimateView
         }
 
         //cur位置滚动
-        scrollRect.verticalNormalizedPosition = 1 - ((float)curLevelIdxInThisSection / (float)group.constraintCount) / (levelCount / group.constraintCount) + 1 / (levelCount / group.constraintCount);
+        scrollRect.verticalNormalizedPosition = 1 - ((float)curLevelIdxInThisSection / (float)group.constraintCount) / ((float)levelCount / group.constraintCount) + 1 / ((float)levelCount / group.constraintCount);
 
         AudioManager.PlayOneShot(eAudioId.audio_Slide);
     }
