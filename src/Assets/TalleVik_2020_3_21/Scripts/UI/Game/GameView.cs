@@ -153,6 +153,10 @@ public class GameView : AnimateView
     public override void OnExit(BaseContext context)
     {
         ResetButtonsEvent();
+        if (halfOffTimer != null)
+        {
+            halfOffTimer.Pause();
+        }
         base.OnExit(context);
         HUIEventManager.Instance.RemoveUIEventListener(enUIEventID.UI_Game_Completed, OnGameCompleted);
         HUIEventManager.Instance.RemoveUIEventListener(enUIEventID.Data_PlayerCoin_Changed, OnCoinChanged);
@@ -174,6 +178,11 @@ public class GameView : AnimateView
 
     private void OnDestroy()
     {
+        if (halfOffTimer != null)
+        {
+            halfOffTimer.Cancel();
+            halfOffTimer = null;
+        }
         HUIEventManager.Instance.RemoveUIEventListener(enUIEventID.UI_Enable_GameViewUndoButton, OnEnableUndoButton);
         HUIEventManager.Instance.RemoveUIEventListener(enUIEventID.UI_Disable_GameViewButtons, OnDisableGameViewButtons);
         HUIEventManager.Instance.RemoveUIEventListener(enUIEventID.UI_Set_GameHitButtonInteractable, OnSetGameHitButtonInteractable);
