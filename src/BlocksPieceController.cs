@@ -45,6 +45,9 @@ public class BlocksPieceController : MonoBehaviour
     //颜色的index
     private int colorIndex;
 
+    //当前是否正在拖动
+    private bool isDragging;
+
     void OnEnable()
     {
         EasyTouch.On_TouchDown += On_TouchDown;
@@ -54,7 +57,7 @@ public class BlocksPieceController : MonoBehaviour
 
     void OnApplicationFocus(bool focus)
     {
-        if (focus)
+        if (focus && isDragging)
         {
             processTouchUp(Vector3.zero, false);
         }
@@ -119,6 +122,7 @@ public class BlocksPieceController : MonoBehaviour
                     this.oriPos = this.transform.position;
                     this.oriScale = this.transform.localScale;
                     fingerIndex = gesture.fingerIndex;
+                    isDragging = true;
                     this.transform.localScale = Vector3.one;
 
                     Vector3 resultPosition = new Vector3(this.transform.position.x, gesture.GetTouchToWorldPoint(gesture.position).y + BlocksAreaUtils.instance.getGameSelectWorldBounds().y / 3, 0);
@@ -192,6 +196,7 @@ public class BlocksPieceController : MonoBehaviour
     void processTouchUp(Vector3 deltaPosition, bool playAudio)
     {
         fingerIndex = -1000;
+        isDragging = false;
         //最后处理坐标，先计算整数
         if (BlocksGuideManager.instance.isInGuideLevel() && !BlocksGuideManager.instance.isCurrentPiece(getPieceData().getPieceIndex()))
         {//如果是在引导关卡(那么不允许随便移动)

@@ -116,6 +116,8 @@ namespace Game.Tests
                 foreach (BlocksPieceData piece in pieces.Skip(1)) s.Do(Place(screen, piece));
                 screen = s.Do("wait 2", "screen");
                 Assert.Contains("LevelSettleMentView", screen);
+                // leaving the app at the settlement and coming back completes the level no second time
+                Assert.DoesNotContain("LevelComplete", s.Do("focus off", "focus on", "wait 1"));
                 screen = s.Do("tap HawkMain/CanvasRoot/LevelSettleMentView/btnHome", "wait 2", "screen");
                 Assert.Contains("txtLevelProgress \"2/10\"", screen.Substring(screen.IndexOf("BLOCKS [button]")));
             }
