@@ -70,7 +70,7 @@ public class ConfigVersion
         ConfigVersion cacheConfigVersion = bytesToConfigVersion(cacheData);
         ConfigVersion resConfigVersion = bytesToConfigVersion(resCacheData);
 
-        if (cacheConfigVersion == null)
+        if (cacheConfigVersion == null || resConfigVersion == null)
         {
             return;
         }
