@@ -204,15 +204,15 @@ namespace Plumber
                 }
                 else
                 {
-                    m_PipesData = new GameObject[pipes.MaxRow, pipes.MaxCell];
-                    GetV = new PipeComponent[pipes.MaxRow, pipes.MaxCell];
+                    m_PipesData = new GameObject[mCurrentLevel.MaxRow, mCurrentLevel.MaxCell];
+                    GetV = new PipeComponent[mCurrentLevel.MaxRow, mCurrentLevel.MaxCell];
                     //生成管道
-                    foreach (var v in pipes.Pipes)
+                    foreach (var v in mCurrentLevel.Pipes)
                     {
                         var node = v;
 
                         PipeComponent trans = MonoSingleton<PipeManager>.Instance.GetPipeComponent(node.PipeNumber, node.CurrentFront);
-                        trans.BasePipe.SetPipeType(pipes.GetPipeType(node.Value));
+                        trans.BasePipe.SetPipeType(mCurrentLevel.GetPipeType(node.Value));
                         trans.BasePipe.TargetFront = node.TargetFront;
                         trans.SetFront(node.CurrentFront);
                         trans.transform.localPosition = Vector3.zero;
