@@ -31,6 +31,7 @@ public class ImageRenderQueueSetter : MonoBehaviour
         Image image = gameObject.GetComponent<Image>();
         if(image != null)
         {
+            image.material = new Material(image.material);
             Material material = image.material;
 
             if(material != null)
