@@ -87,7 +87,7 @@ public class BlocksLevelSelector : MonoBehaviour
     public void selectFront50()
     {
         selectedIndex.Clear();
-        for (int i = 0; i < 50; i++)
+        for (int i = 0; i < 50 && i < levels.Count; i++)
         {
             selectedIndex.Add(i);
         }
