@@ -23,6 +23,8 @@ public class MultiText : BaseMultiText
     public void SetText(string value, string fontName)
     {
         mFontName = fontName;
+        textComp.text = value;
+        SetFont(fontName);
     }
 
     public void SetFixedText(string key, string _value)
