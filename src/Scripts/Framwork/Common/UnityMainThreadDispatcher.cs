@@ -26,7 +26,12 @@ public class UnityMainThreadDispatcher : MonoSingleton<UnityMainThreadDispatcher
 
     void Update()
     {
-        while (true)
+        int count;
+        lock (actions)
+        {
+            count = actions.Count;
+        }
+        while (count-- > 0)
         {
             Action action;
             lock (actions)
