@@ -154,6 +154,12 @@ namespace Game.Tests
                 Assert.Contains("Pipe0_6_First_Red", screen);
                 Assert.Contains("Pipe0_15_Last_Red", screen);
                 Assert.Equal(5, Regex.Matches(screen, "<PipeComponent>").Count);
+
+                // another size empties the level being edited, not the one kept in the list
+                s.Do("tap Canvas/top/matrix", "tap Canvas/top/matrix/Dropdown List/Item 2: 7x7", "tap Canvas/top/levels", "tap Canvas/top/levels/Dropdown List/Item 1: 1");
+                screen = s.Do("tap Canvas/top/levels", "tap Canvas/top/levels/Dropdown List/Item 0: 0", "screen");
+                Assert.Contains("textError \"加载缓存关卡数据成功！0\"", screen);
+                Assert.Equal(5, Regex.Matches(screen, "<PipeComponent>").Count);
             }
         }
 

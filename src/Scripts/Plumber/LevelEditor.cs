@@ -894,7 +894,11 @@ namespace Plumber
 
 		public object Clone()
 		{
-			return MemberwiseClone();
+			Ls_Pipe clone = (Ls_Pipe)MemberwiseClone();
+			clone.Pipes = new List<Ls_Point>(Pipes);
+			clone.Sources = new List<int>(Sources);
+			clone.Destinations = new List<int>(Destinations);
+			return clone;
 		}
     }
 
