@@ -72,7 +72,7 @@ namespace Hawk
         {
             GameObject newGo = Object.Instantiate (go);
             mCaches.Add (newGo);
-            go.transform.localPosition = Vector3.zero;
+            newGo.transform.localPosition = Vector3.zero;
             return newGo;
         }
 
