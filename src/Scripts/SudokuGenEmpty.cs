@@ -38,7 +38,7 @@ public class SudokuGenEmpty
         }
         int needCount = emptyCount;
         bool validRe = true;
-        while (needCount > 0)
+        while (needCount > 0 && canEmpty.Count > 0)
         {
             int index = UnityEngine.Random.Range(0, canEmpty.Count);
             SudokuGenCore.Position pos = canEmpty[index];
@@ -51,8 +51,7 @@ public class SudokuGenEmpty
             }
             else
             {
-                validRe = false;
-                break;
+                board[pos.row, pos.column] = org[pos.row, pos.column];
             }
         }
         if (!validRe)
