@@ -61,6 +61,7 @@ namespace UnrollBall
 
             if (Input.GetMouseButtonDown(0))
             {
+                EndTouchEvent();
                 Vector3 ptWorld = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 Point point;
                 if (TouchPointInRect(ptWorld, out point))
@@ -109,6 +110,10 @@ namespace UnrollBall
                         TrySwapItems(touchStartPoint, touchStartPotision, ptWorld);
                     }
                 }
+            }
+            else if (Input.GetMouseButtonUp(0))
+            {
+                EndTouchEvent();
             }
         }
 
