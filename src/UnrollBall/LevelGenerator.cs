@@ -71,6 +71,10 @@ namespace UnrollBall
                 ShowToast ("正在寻路...");
                 return;
             }
+            if (isShuffling) {
+                ShowToast ("正在打乱...");
+                return;
+            }
             if (startPoint == null) {
                 ShowToast ("请先生成点");
                 return;
