@@ -932,6 +932,10 @@ public class OneStrokeLevelGenerator : MonoBehaviour
                         {
                             // 空节点和有连接点的节点
                             var node1 = node;
+                            if (nodes.ContainsKey(oriDirectionNodeIndexs[i + 1]) == false)
+                            {
+                                continue;
+                            }
                             var node2 = nodes[oriDirectionNodeIndexs[i + 1]];
 
                             if (node1.toIndexOneWayLineCount(node2.getNodeIndex()) <= 0 && node2.toIndexOneWayLineCount(node1.getNodeIndex()) > 0)
@@ -957,6 +961,10 @@ public class OneStrokeLevelGenerator : MonoBehaviour
                         if (oriDirectionNodeIndexs[i] == node.getNodeIndex())
                         {
                             // 空节点和有连接点的节点
+                            if (nodes.ContainsKey(oriDirectionNodeIndexs[i - 1]) == false)
+                            {
+                                continue;
+                            }
                             var node1 = nodes[oriDirectionNodeIndexs[i - 1]];
                             var node2 = node;
 
