@@ -255,6 +255,16 @@ namespace DotLine
         /// </summary>
         private void InitDotItems()
         {
+            if (dotIemArray != null)
+            {
+                foreach (DotItem oldDot in dotIemArray)
+                {
+                    if (oldDot != null)
+                    {
+                        Destroy(oldDot.gameObject);
+                    }
+                }
+            }
             dotIemArray = new DotItem[cellSize, cellSize];
             for (int i = 0; i < cellSize; i++)
             {
