@@ -37,7 +37,6 @@ public class SudokuGenEmpty
             }
         }
         int needCount = emptyCount;
-        bool validRe = true;
         while (needCount > 0 && canEmpty.Count > 0)
         {
             int index = UnityEngine.Random.Range(0, canEmpty.Count);
@@ -53,11 +52,6 @@ public class SudokuGenEmpty
             {
                 board[pos.row, pos.column] = org[pos.row, pos.column];
             }
-        }
-        if (!validRe)
-        {
-            LogUtil.LogError("retry +1");
-            return empty(emptyCount);
         }
         return board;
     }
