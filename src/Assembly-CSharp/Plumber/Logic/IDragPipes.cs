@@ -104,10 +104,10 @@ namespace Plumber
                 int cur = -1;
                 var component = MonoSingleton<PipeManager>.Instance.GetPipeComponent(new List<EDirection>() { EDirection.East }, DragViewPipeNode.ePipeType, out cur);
                 target = component.transform;
-                cachesDragPipes.Add(dragPipes);
                 cachesPipeComp.Add(component);
                 cloneObject = target.gameObject.GetOrAddComponent<CloneObject>();
                 dragPipes = target.gameObject.GetOrAddComponent<IDragPipes>();
+                cachesDragPipes.Add(dragPipes);
             }
             selectedObject = target.gameObject;
             pipeColor = selectedObject.GetOrAddComponent<PipeColor>();
@@ -251,7 +251,7 @@ namespace Plumber
                 Destroy(cloneObject);
                 Destroy(dragPipes);
                 Destroy(pipeColor);
-                cachesDragPipes.Remove(this);
+                cachesDragPipes.Remove(dragPipes);
                 MonoSingleton<PipeManager>.Instance.Recyle(selectedObject);
             }
             if (mCurrentCanvasGroup)

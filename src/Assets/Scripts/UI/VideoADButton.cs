@@ -134,8 +134,13 @@ public class VideoADButton : MonoBehaviour
             {
                 ShopView.hasUserAction = true;
             }
-            AdsManager.CreateAd(AdPosition.DailyReward);//DailyReward
-            OnRewardVideoClose(videoFrom.ToString());
+            AdsManager.CreateAd(AdPosition.DailyReward, (bool succ) =>//DailyReward
+            {
+                if (succ)
+                {
+                    OnRewardVideoClose(videoFrom.ToString());
+                }
+            });
         }
     }
 

@@ -50,9 +50,13 @@ public class MissionVideoButton : MonoBehaviour
             return;
         }
 
-        AdsManager.CreateAd(AdPosition.MissonReward);
-
-        OnRewardVideoClose(videoFrom);
+        AdsManager.CreateAd(AdPosition.MissonReward, (bool succ) =>
+        {
+            if (succ)
+            {
+                OnRewardVideoClose(videoFrom);
+            }
+        });
     }
 
     private void OnRewardVideoClose(string from)
